@@ -1,0 +1,29 @@
+using Tekla.Structures.Catalogs;
+using Tekla.Structures.Model;
+using Tekla.Structures.Model.UI;
+using Point = Tekla.Structures.Geometry3d.Point;
+
+namespace TeklaApiDLL
+{
+    internal static class MaterialItemTypeEnumExtensions
+    {
+        /// <summary>
+        /// Values not listed here fall back to "Unknown", so they share a tree group with
+        /// MATERIAL_TYPE_UNKNOWN.
+        /// </summary>
+        public static string ToFriendlyString(this MaterialItem.MaterialItemTypeEnum materialType)
+        {
+            switch (materialType)
+            {
+                case MaterialItem.MaterialItemTypeEnum.MATERIAL_TYPE_UNKNOWN: return "Unknown";
+                case MaterialItem.MaterialItemTypeEnum.MATERIAL_TYPE_STEEL: return "Steel";
+                case MaterialItem.MaterialItemTypeEnum.MATERIAL_TYPE_CONCRETE: return "Concrete";
+                case MaterialItem.MaterialItemTypeEnum.MATERIAL_TYPE_TIMBER: return "Timber";
+                case MaterialItem.MaterialItemTypeEnum.MATERIAL_TYPE_MISCELLANEOUS: return "Miscellaneous";
+                case MaterialItem.MaterialItemTypeEnum.MATERIAL_TYPE_REBAR: return "Rebar";
+                case MaterialItem.MaterialItemTypeEnum.MATERIAL_TYPE_REBAR_MESH: return "Rebar Mesh";
+            }
+            return "Unknown";
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace System.ArrayExtensions {
+    class ArrayTraverse {
+        public int[] Position;
+        private int[] maxLengths;
+
+        public ArrayTraverse(Array array) {
+            maxLengths = new int[array.Rank];
+            for (int i = 0; i < array.Rank; ++i) {
+                maxLengths[i] = array.GetLength(i) - 1;
+            }
+
+            Position = new int[array.Rank];
+        }
+
+        /// <summary>
+        /// Advances like an odometer, with dimension 0 moving fastest: for a 2x3 array, (0,0) goes
+        /// to (1,0) and then to (0,1). Returns false after the last position. A zero-length
+        /// dimension has a maximum of -1, so Step returns false at once.
+        /// </summary>
+        public bool Step(){
+            for (int i = 0; i < Position.Length; ++i) {
+                if (Position[i] < maxLengths[i]) {
+                    Position[i]++;
+                    for (int j = 0; j < i; j++) {
+                        Position[j] = 0;
+                    }
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+}
