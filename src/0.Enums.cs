@@ -189,16 +189,6 @@ namespace TeklaApiDLL {
         public bool fitWorkArea;
     }
 
-    internal enum Importable {
-        Columns,
-        Beams,
-        Walls,
-        SlabsAndPlates,
-        Supports,
-        Reinforcement,
-        Other
-    }
-
     internal enum ImportedFileStatus {
         Ok = 0,
         NotTekla = 1,
@@ -302,6 +292,30 @@ namespace TeklaApiDLL {
         IFB = 141,
         SFB = 142
 
+    }
+
+    /// <summary>
+    /// Profile subtypes as the section parameter classes tell them apart. Each value equals the
+    /// Tekla ProfileItem.ProfileItemSubTypeEnum value it stands for, since the two are compared
+    /// as integers.
+    /// </summary>
+    internal enum ProfileItemSubTypeEnum {
+        ANGLE = 2001,
+        LPROFILE = 2002,
+        UPROFILE = 4001,
+        UCHANNEL = 4002,
+        BOXPROFILE = 8002,
+        RECTANGLEHSS = 8001,
+        CPROFILE = 9001,
+        CHANNEL = 9002,
+        IPROFILE = 10001,
+        I_BEAM = 10002,
+        WELDEDBOX = 11001,
+        WELDEDBOX2 = 11002,
+        ZLPROFILE = 15001,
+        ZLPROFILE2 = 15002,
+        CLPROFILE = 16001,
+        CLPROFILE2 = 16002
     }
 
     internal enum RebarRole {
@@ -455,7 +469,9 @@ namespace TeklaApiDLL {
         X5,
         X6,
         X7,
-        X8
+        X8,
+        Version2019 = X5,
+        Rev2022 = X7
     }
 
     internal enum TartomanyExcentricitas {

@@ -1,36 +1,5 @@
 namespace TeklaApiDLL
 {
-  /// <summary>
-  /// Kinds of difference between an imported element and the part it replaces.
-  /// </summary>
-  public enum ChangeType
-  {
-    /// <summary>
-    /// The geometry has changed.
-    /// </summary>
-    Geometry,
-    /// <summary>
-    /// The profile has changed.
-    /// </summary>
-    Profile,
-    /// <summary>
-    /// The thickness has changed.
-    /// </summary>
-    Thickness,
-    /// <summary>
-    /// The material has changed.
-    /// </summary>
-    Material,
-    /// <summary>
-    /// The spring characteristics has changed.
-    /// </summary>
-    SpringCharacteristics,
-    /// <summary>
-    /// Some other change has occured.
-    /// </summary>
-    Other
-  }
-
   internal static class ChangeTypeExtensions
   {
     /// <summary>

@@ -5,15 +5,6 @@ using Tekla.Structures.Model;
 namespace TeklaApiDLL
 {
   /// <summary>
-  /// Values are stored in ImportableType, so renumbering changes their meaning.
-  /// </summary>
-  internal enum Importable
-  {
-    Linear,
-    Surface
-  }
-
-  /// <summary>
   ///  Base class for elements to be imported.
   ///  Stores import result.
   /// </summary>

@@ -188,7 +188,8 @@ namespace TeklaApiDLL
 
             IEnumerable<ElementData> hasmaterial;
             AllItemsHaveMaterials(out hasmaterial);
-            SetMaterials(hasmaterial);
+            if (!SetMaterials(hasmaterial))
+                return false;
 
             // The file is assembled in a memory buffer and copied to the file after each step, so
             // the file receives the sections in exactly this order: header, points, levels,

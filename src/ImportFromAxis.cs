@@ -587,7 +587,7 @@ namespace TeklaApiDLL
                     // Supports are only rewritten when the user chose ImportNew for spring
                     // characteristics. The outer loop repeats the same full node pass once per
                     // support element.
-                    if (workflowResult.HandleWorkflow.modified[Importable.Supports][ChangeType.SpringCharacteristics] == HandleModified.ImportNew)
+                    if (workflowResult.HandleWorkflow.modified[Importable.Supports][ChangeType.SpringCharacteristics] == HandleModified.Accept)
                     {
                         var nodes = analModel.AnalysisNodes;
                         nodes.Reset();
@@ -684,8 +684,6 @@ namespace TeklaApiDLL
                     case WorkflowType.Missing:
                         switch (handleWorkflow.missing[modelPart.ImportableType])
                         {
-                            case HandleMissing.Signal:
-                                break;
                             case HandleMissing.Keep:
                                 break;
                             case HandleMissing.Remove:
@@ -739,7 +737,7 @@ namespace TeklaApiDLL
                             // consistent with the profile that is kept.
                             if (modelPart.RelatedElements[0] is LinearElementImport &&
                                     modelPart.ChangeTypes.Contains(ChangeType.Profile) &&
-                                    handleWorkflow.modified[modelPart.ImportableType][ChangeType.Profile] == HandleModified.ImportNew)
+                                    handleWorkflow.modified[modelPart.ImportableType][ChangeType.Profile] == HandleModified.Accept)
                             {
                                 var profInd = (modelPart.RelatedElements[0] as LinearElementImport).ProfileIndex;
                                 (modelPart.RelatedElements[0] as LinearElementImport).FixCurveEndPoints(profiles[profInd].ProfileItemType, profiles);
@@ -751,9 +749,9 @@ namespace TeklaApiDLL
                             }
                             foreach (var change in modelPart.ChangeTypes)
                             {
-                                if (handleWorkflow.modified[modelPart.ImportableType][change] == HandleModified.ImportNew)
+                                if (handleWorkflow.modified[modelPart.ImportableType][change] == HandleModified.Accept)
                                 {
-                                    if (modelPart.ImportableType == Importable.Beams || modelPart.ImportableType == Importable.UnidentifiedElements)
+                                    if (modelPart.ImportableType == Importable.Beams || modelPart.ImportableType == Importable.Other)
                                     {
                                         ChangeLinearElement(modelPart, change);
 
@@ -1832,7 +1830,7 @@ namespace TeklaApiDLL
                             // A beam representation with two points is given its own new group.
                             // Such a representation has no entry of its own in
                             // usefulReinforcements.
-                            if (reinforcement.ElemType == Importable.Beams && exactRep.ContourPoints.Count == 2)
+                            if (reinforcement.ElemType == ElementType.Linear && exactRep.ContourPoints.Count == 2)
                             {
                                 usefulReinforcements.Add(new UsefulReinforcementImport(reinforcement.ElemIndex, reinforcement.ElemType, exactRep.Diameter, exactRep.Diameter, exactRep.Id, true));
                                 usefulIndex = usefulReinforcements.Count - 1;
@@ -1889,7 +1887,7 @@ namespace TeklaApiDLL
                 var loopEnd = usefulReinforcements.Count;
                 for (int i = 0; i < loopEnd; i++)
                 {
-                    if (usefulReinforcements[i].RebarPositions.Count > 1 && reinforcement.ElemType == Importable.Beams && usefulReinforcements[i].RebarPositions[0].Count > 2)
+                    if (usefulReinforcements[i].RebarPositions.Count > 1 && reinforcement.ElemType == ElementType.Linear && usefulReinforcements[i].RebarPositions[0].Count > 2)
                     {
                         var repeatedIndexes = new List<int>();
                         var actualLength = T3D.Distance.PointToPoint(usefulReinforcements[i].RebarPositions[0].First(), usefulReinforcements[i].RebarPositions[1].First());
@@ -1956,7 +1954,7 @@ namespace TeklaApiDLL
                 {
                     if (usefulReinforcements[i].RebarPositions.Count == 1)
                     {
-                        if (!(reinforcement.ElemType == Importable.Beams && usefulReinforcements[i].RebarPositions[0].Count == 2))
+                        if (!(reinforcement.ElemType == ElementType.Linear && usefulReinforcements[i].RebarPositions[0].Count == 2))
                         {
                             ReinforcementGroupData data;
                             ReinforcementGroupData dataOpposite;
@@ -2193,7 +2191,7 @@ namespace TeklaApiDLL
                 {
                     try
                     {
-                        if (reinforcement.ElemType == Importable.Beams)
+                        if (reinforcement.ElemType == ElementType.Linear)
                         {
                             // A group whose element is not present (filtered out or missing) is
                             // skipped.
@@ -2391,7 +2389,7 @@ namespace TeklaApiDLL
                 {
                     // Before version 6 the element type was stored as a bool: true for Member,
                     // false for Region.
-                    op = br.ReadBoolean() ? WorkflowElementType.Member : WorkflowElementType.Region;
+                    op = br.ReadBoolean() ? WorkflowElementType.Member : WorkflowElementType.Domain;
                 }
 
                 WorkflowRec rec = new WorkflowRec()
@@ -2507,7 +2505,7 @@ namespace TeklaApiDLL
                 regionElement.ReadData(br, fileVersion);
                 if (importables.Contains(regionElement.ImportableType))
                 {
-                    regionElement.WorkflowGuid = workflowData.First(x => (int)x.elemType == (int)WorkflowElementType.Region && x.indexes.Contains((uint)i)).GUID;
+                    regionElement.WorkflowGuid = workflowData.First(x => (int)x.elemType == (int)WorkflowElementType.Domain && x.indexes.Contains((uint)i)).GUID;
                     regionElements.Add(regionElement);
                 }
             }

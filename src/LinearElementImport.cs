@@ -192,7 +192,7 @@ namespace TeklaApiDLL
                 ApplyExcToCurve(contourPoints, StartExc);
             }
 
-            ImportableType = IsColumn ? Importable.Column : Importable.Beam;
+            ImportableType = IsColumn ? Importable.Columns : Importable.Beams;
         }
 
         /// <summary>

@@ -14,10 +14,6 @@ using System.Windows.Forms;
 namespace TeklaApiDLL
 {
     /// <summary>
-    /// Material types that AxisVM accepts
-    /// </summary>
-    internal enum RevitMaterialClass { Steel, Concrete, Metal, Wood, Noclass=-1 };
-    /// <summary>
     /// Data of an AxisVM material
     /// </summary>
     internal class MaterialData

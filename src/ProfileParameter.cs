@@ -12,7 +12,7 @@ namespace TeklaApiDLL
         private double value;
         private bool isSectionName;
 
-        internal ProfileParameter(string name, double value, bool isSectionName)
+        internal ProfileParameter(string name, double value, bool isSectionName = false)
         {
             this.name = name;
             this.value = value;

@@ -187,7 +187,7 @@ namespace TeklaApiDLL
 				CalculateWallBeamPoints();
 			}
 
-			ImportableType = isWall ? Importable.Walls : Importable.Plates;
+			ImportableType = isWall ? Importable.Walls : Importable.SlabsAndPlates;
 		}
 
 		/// <summary>

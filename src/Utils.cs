@@ -709,15 +709,20 @@ namespace TeklaApiDLL
         /// <summary>
         /// Checks if the given values are close enough to each other by comparing their absolute difference against the given acceptable difference.
         /// </summary>
-        internal static bool CloseEnough(double value1, double value2, double acceptableDifference = 0.01)
+        internal static bool CloseEnough(this double value1, double value2, double acceptableDifference = 0.01)
         {
             return Math.Abs(value1 - value2) <= acceptableDifference;
+        }
+
+        internal static bool CloseEnough(this int value1, double value2, double acceptableDifference = 0.01)
+        {
+            return CloseEnough((double)value1, value2, acceptableDifference);
         }
 
         /// <summary>
         /// Checks if the x, y and z coordinates of the points are close enough to each other by comparing their absolute difference against the given acceptable difference.
         /// </summary>
-        internal static bool CloseEnough(Point p1, Point p2, double acceptableDifference = 0.01)
+        internal static bool CloseEnough(this Point p1, Point p2, double acceptableDifference = 0.01)
         {
             return CloseEnough(p1.X, p2.X, acceptableDifference)
                 && CloseEnough(p1.Y, p2.Y, acceptableDifference)
@@ -727,7 +732,7 @@ namespace TeklaApiDLL
         /// <summary>
         /// Checks if the x, y and z coordinates of each point respectively in the two list are close enough to each other by comparing their absolute difference against the given acceptable difference.
         /// </summary>
-        internal static bool CloseEnough(List<ContourPoint> list1, List<ContourPoint> list2, double acceptableDifference = 0.01)
+        internal static bool CloseEnough(this List<ContourPoint> list1, List<ContourPoint> list2, double acceptableDifference = 0.01)
         {
             // Only list1's length is iterated. If list2 is shorter, an index exception is thrown.
             // If list2 is longer, its extra points are ignored.

@@ -321,7 +321,7 @@ namespace TeklaApiDLL
                         objects.Add(mo);
                     }
                 }
-                ModelObjectSelector mos = new ModelObjectSelector();
+                Tekla.Structures.Model.UI.ModelObjectSelector mos = new Tekla.Structures.Model.UI.ModelObjectSelector();
                 mos.Select(new ArrayList(objects));
                 // Runs the built-in zoom action on the selection just made.
                 Tekla.Structures.ModelInternal.Operation.dotStartAction("ZoomToSelected", "");
