@@ -483,7 +483,9 @@ namespace TeklaApiDLL
                                     }
                                     break;
                                 case TSA.AnalysisSupport.SupportEnum.SPRING:
-                                    if (!supportElements[i].TamaszMerevsegek[j].CloseEnough(node.Support.Spring[j]))
+                                    // The model keeps the spring scaled by 1000, as it is written
+                                    // below.
+                                    if (!(supportElements[i].TamaszMerevsegek[j] * 1000).CloseEnough(node.Support.Spring[j]))
                                     {
                                         supportModified = true;
                                     }
@@ -1737,8 +1739,31 @@ namespace TeklaApiDLL
             importWorker.ReportProgress(0);
         }
 
+        /// <summary>
+        /// Sets the work area of every model view to the box around all parts of the model.
+        /// </summary>
         private static void FitWorkArea()
         {
+            T3D.Point min = null, max = null;
+            var parts = new TSM.Model().GetModelObjectSelector().GetObjectsByFilter(new TSF.BinaryFilterExpression(new TSFC.ObjectFilterExpressions.Type(), TSF.NumericOperatorType.IS_EQUAL, new TSF.NumericConstantFilterExpression(Tekla.Structures.TeklaStructuresDatabaseTypeEnum.PART)));
+            while (parts.MoveNext())
+            {
+                if (parts.Current is TSM.Part part)
+                {
+                    var solid = part.GetSolid();
+                    min = min == null ? new T3D.Point(solid.MinimumPoint) : new T3D.Point(Math.Min(min.X, solid.MinimumPoint.X), Math.Min(min.Y, solid.MinimumPoint.Y), Math.Min(min.Z, solid.MinimumPoint.Z));
+                    max = max == null ? new T3D.Point(solid.MaximumPoint) : new T3D.Point(Math.Max(max.X, solid.MaximumPoint.X), Math.Max(max.Y, solid.MaximumPoint.Y), Math.Max(max.Z, solid.MaximumPoint.Z));
+                }
+            }
+            if (min == null)
+                return;
+
+            var views = TSMU.ViewHandler.GetAllViews();
+            while (views.MoveNext())
+            {
+                views.Current.WorkArea = new T3D.AABB(min, max);
+                views.Current.Modify();
+            }
         }
 
         private void InsertWorkflowGuids()

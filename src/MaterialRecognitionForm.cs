@@ -504,6 +504,9 @@ namespace TeklaApiDLL
             this.imageList1.ColorDepth = ColorDepth.Depth8Bit;
             this.imageList1.ImageSize = new Size(16, 16);
             this.imageList1.TransparentColor = Color.Transparent;
+            // Blank placeholders for the Auto (0) and User (1) icons.
+            this.imageList1.Images.Add("Auto", new Bitmap(16, 16));
+            this.imageList1.Images.Add("User", new Bitmap(16, 16));
             this.gbAxisLibrary.Controls.Add(this.cbMaterials);
             this.gbAxisLibrary.Controls.Add(this.label2);
             this.gbAxisLibrary.Controls.Add(this.cbStandard);

@@ -272,7 +272,7 @@ namespace TeklaApiDLL
 								// The radius is the distance from start to centre. The third point
 								// sits on the bisector of both radii at that distance, so the arc
 								// is fixed by start, end and a point on the curve.
-								double R = Utils.ConvertMToMm(Distance.PointToPoint(arc1, arcC));
+								double R = Distance.PointToPoint(arc1, arcC);
 								Point arcV1 = arc1 - arcC;
 								Point arcV2 = arc2 - arcC;
 								// For start (1,0), end (0,1), centre (0,0) and R 1, the bisector

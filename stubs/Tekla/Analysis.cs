@@ -354,7 +354,8 @@ namespace Tekla.Structures.Analysis
     public sealed class AnalysisSupport
     {
         /// <summary>NONE: the node has no support in that direction at all; FREE: supported node, free direction.</summary>
-        public enum SupportEnum { NONE = 0, FREE = 1, RIGID = 2, SPRING = 3 }
+        /// <summary>NONE and FREE both mean a direction that is not supported.</summary>
+        public enum SupportEnum { FREE = 0, NONE = FREE, RIGID = 2, SPRING = 3 }
 
         internal AnalysisSupport() { }
 

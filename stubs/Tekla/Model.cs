@@ -21,6 +21,7 @@ namespace Tekla.Structures.Model
         internal List<ModelObject> Objects = new List<ModelObject>();
         internal List<AnalysisModel> AnalysisModels = new List<AnalysisModel>();
         internal TransformationPlane CurrentPlane = new TransformationPlane();
+        internal List<UI.View> Views = new List<UI.View> { new UI.View() };
         internal int LastId;
 
         internal Identifier NewIdentifier()

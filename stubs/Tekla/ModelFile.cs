@@ -467,7 +467,9 @@ namespace Tekla.Structures.Model
                 data.AnalysisModels.Select(WriteAnalysisModel));
             string full = Path.GetFullPath(path);
             string temp = full + ".tmp";
-            new XDocument(new XDeclaration("1.0", "utf-8", null), root).Save(temp);
+            new XDocument(new XDeclaration("1.0", "utf-8", null),
+                new XComment(" Model file of the stand-in for Tekla Structures (written from the TeklaApiDLL plug-in's calls); not Tekla's format. "),
+                root).Save(temp);
             if (File.Exists(full))
                 File.Delete(full);
             File.Move(temp, full);

@@ -1,6 +1,6 @@
 // Stand-in for Tekla Structures, written only from the calls that the TeklaApiDLL plug-in makes.
-// It is not Tekla's code. There is no model view here: selection and view actions are only recorded,
-// in public static places that a test can read.
+// It is not Tekla's code. There is no drawn model view here: selection and view actions are only
+// recorded, in public static places that a test can read, and the one plain view keeps its work area.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +20,59 @@ namespace Tekla.Structures.Model.UI
             LastSelection = (ModelObjects ?? new ArrayList()).OfType<ModelObject>().ToList();
             return true;
         }
+    }
+
+    /// <summary>The model's one view: a work area and nothing drawn.</summary>
+    public class View
+    {
+        public Geometry3d.AABB WorkArea { get; set; } = new Geometry3d.AABB(new Geometry3d.Point(), new Geometry3d.Point());
+
+        public bool Modify()
+        {
+            return true;
+        }
+    }
+
+    public class ModelViewEnumerator
+    {
+        private readonly IEnumerator<View> views;
+
+        internal ModelViewEnumerator(IEnumerable<View> views)
+        {
+            this.views = views.GetEnumerator();
+        }
+
+        public View Current => views.Current;
+
+        public bool MoveNext()
+        {
+            return views.MoveNext();
+        }
+    }
+
+    public static class ViewHandler
+    {
+        /// <summary>The views of the open model (one; a new one when another model is opened).</summary>
+        public static ModelViewEnumerator GetAllViews()
+        {
+            return new ModelViewEnumerator(ModelData.Current.Views);
+        }
+    }
+}
+
+namespace Tekla.Structures.Geometry3d
+{
+    /// <summary>An axis-aligned box.</summary>
+    public class AABB
+    {
+        public AABB(Point MinPoint, Point MaxPoint)
+        {
+            this.MinPoint = MinPoint;
+            this.MaxPoint = MaxPoint;
+        }
+
+        public Point MinPoint { get; set; }
+        public Point MaxPoint { get; set; }
     }
 }
 
