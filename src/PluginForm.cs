@@ -92,6 +92,7 @@ namespace TeklaApiDLL {
         }
 
         private void btnSupportSizes_Click(object sender, EventArgs e) {
+            supportParams.StartPosition = FormStartPosition.CenterParent;
             supportParams.ShowDialog(this);
         }
 

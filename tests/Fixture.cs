@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 
 namespace TeklaApiDLL.Tests
 {
@@ -34,6 +36,30 @@ namespace TeklaApiDLL.Tests
             File.Copy(Path.Combine(RepoRoot, "stubs", "Tekla", "SampleModel.xml"), path, true);
             Tekla.Structures.Model.Model.Open(path);
             return path;
+        }
+
+        /// <summary>
+        /// Answers the next modal dialog of type TForm that this thread shows: a timer of this
+        /// thread, which ticks in the dialog's message loop, finds it, runs answer on it and stops.
+        /// </summary>
+        internal static void Answer<TForm>(Action<TForm> answer) where TForm : Form
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                var form = Application.OpenForms.OfType<TForm>().FirstOrDefault(x => x.Visible);
+                if (form == null)
+                    return;
+                timer.Stop();
+                timer.Dispose();
+                answer(form);
+            };
+            timer.Start();
+        }
+
+        internal static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
         }
     }
 }

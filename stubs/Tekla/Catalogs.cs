@@ -24,7 +24,9 @@
 // Material block (for MaterialImport.WriteDataToLisFile):
 //   MATERIAL_NAME = "X";
 //   {
-//   TYPE = n;                                   (MaterialItemTypeEnum value, e.g. 1 steel)
+//   TYPE = n;                                   (the plug-in's MaterialCatalogType: 1 steel,
+//                                                2 concrete, 3 rebar, 4 mesh, 5 timber, 6 misc;
+//                                                mapped to MaterialItemTypeEnum by CatalogType)
 //   "PROFILE_DENSITY" 7.85000E+003
 //   "PLATE_DENSITY" 7.85000E+003
 //   "MODULUS_OF_ELASTICITY" 2.10000E+008
@@ -254,7 +256,7 @@ namespace Tekla.Structures.Catalogs
                 CatalogStore.PutMaterial(new MaterialItem
                 {
                     MaterialName = item.Name,
-                    Type = (MaterialItem.MaterialItemTypeEnum)(int)item.Number("TYPE"),
+                    Type = CatalogType((int)item.Number("TYPE")),
                     DesignCode = (int)item.Number("DESIGN_CODE"),
                     ProfileDensity = item.Number("PROFILE_DENSITY"),
                     PlateDensity = item.Number("PLATE_DENSITY"),
@@ -265,6 +267,22 @@ namespace Tekla.Structures.Catalogs
                 n++;
             }
             return n > 0;
+        }
+
+        /// <summary>The .lis TYPE numbers (1 steel, 2 concrete, 3 rebar, 4 mesh, 5 timber,
+        /// 6 misc) as MaterialItemTypeEnum; other numbers are unknown.</summary>
+        private static MaterialItem.MaterialItemTypeEnum CatalogType(int type)
+        {
+            switch (type)
+            {
+                case 1: return MaterialItem.MaterialItemTypeEnum.MATERIAL_STEEL;
+                case 2: return MaterialItem.MaterialItemTypeEnum.MATERIAL_CONCRETE;
+                case 3: return MaterialItem.MaterialItemTypeEnum.MATERIAL_REBAR;
+                case 4: return MaterialItem.MaterialItemTypeEnum.MATERIAL_REBAR_MESH;
+                case 5: return MaterialItem.MaterialItemTypeEnum.MATERIAL_TIMBER;
+                case 6: return MaterialItem.MaterialItemTypeEnum.MATERIAL_MISC;
+                default: return MaterialItem.MaterialItemTypeEnum.MATERIAL_UNKNOWN;
+            }
         }
     }
 
