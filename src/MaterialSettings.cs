@@ -75,7 +75,6 @@ namespace TeklaApiDLL
             this.loading = true;
 
             this.InitializeComponent();
-            this.AddPlaceholderIcons();
             this.categories = categories ?? new RevitCategory[0];
             this.elements = elements ?? new List<ElementData>();
             this.axisMaterials = new AxisMaterials();
@@ -680,30 +679,6 @@ namespace TeklaApiDLL
             }
         }
 
-        /// <summary>
-        /// The icons of the list: 0 = automatic recognition, 1 = from the AxisVM material
-        /// library. Plain coloured squares, drawn at run time.
-        /// </summary>
-        private void AddPlaceholderIcons()
-        {
-            this.imageList1.Images.Add(CreatePlaceholderIcon(Color.Silver));
-            this.imageList1.Images.Add(CreatePlaceholderIcon(Color.SteelBlue));
-        }
-
-        private static Bitmap CreatePlaceholderIcon(Color color)
-        {
-            Bitmap bitmap = new Bitmap(16, 16);
-            using (Graphics graphics = Graphics.FromImage(bitmap))
-            using (Brush brush = new SolidBrush(color))
-            {
-                graphics.Clear(Color.Transparent);
-                graphics.FillRectangle(brush, 3, 3, 10, 10);
-                graphics.DrawRectangle(Pens.DimGray, 3, 3, 10, 10);
-            }
-
-            return bitmap;
-        }
-
         #region Windows Form Designer generated code
 
         protected override void Dispose(bool disposing)
@@ -786,6 +761,9 @@ namespace TeklaApiDLL
             this.imageList1.ColorDepth = ColorDepth.Depth32Bit;
             this.imageList1.ImageSize = new Size(16, 16);
             this.imageList1.TransparentColor = Color.Transparent;
+            // Blank placeholders for the Auto (0) and User (1) icons.
+            this.imageList1.Images.Add("Auto", new Bitmap(16, 16));
+            this.imageList1.Images.Add("User", new Bitmap(16, 16));
             this.gbAxisLibrary.Controls.Add(this.cbMaterials);
             this.gbAxisLibrary.Controls.Add(this.label2);
             this.gbAxisLibrary.Controls.Add(this.cbStandard);
