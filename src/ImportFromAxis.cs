@@ -586,7 +586,7 @@ namespace TeklaApiDLL
                 }
                 foreach (var support in supportElements)
                 {
-                    // Supports are only rewritten when the user chose ImportNew for spring
+                    // Supports are only rewritten when the user accepted the changed spring
                     // characteristics. The outer loop repeats the same full node pass once per
                     // support element.
                     if (workflowResult.HandleWorkflow.modified[Importable.Supports][ChangeType.SpringCharacteristics] == HandleModified.Accept)
@@ -753,7 +753,7 @@ namespace TeklaApiDLL
                             {
                                 if (handleWorkflow.modified[modelPart.ImportableType][change] == HandleModified.Accept)
                                 {
-                                    if (modelPart.ImportableType == Importable.Beams || modelPart.ImportableType == Importable.Other)
+                                    if (modelPart.ImportableType == Importable.Columns || modelPart.ImportableType == Importable.Beams || modelPart.ImportableType == Importable.Other)
                                     {
                                         ChangeLinearElement(modelPart, change);
 

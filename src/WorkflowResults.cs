@@ -149,21 +149,13 @@ namespace TeklaApiDLL
             List<TreeNodeData> checkedNodes = new List<TreeNodeData>();
             foreach (TreeNode node in nodes)
             {
-                if (node.Checked)
+                // Only leaf nodes carry a specific ChangeType, so only checked leaves are
+                // collected, also under an unchecked parent.
+                if (node.Checked && node.Tag is TreeNodeData && node.Nodes.Count == 0)
                 {
-                    // Only leaf nodes carry a specific ChangeType, so only leaves are collected. A
-                    // checked parent contributes only through its checked children.
-                    if (node.Tag != null && node.Tag is TreeNodeData && node.Nodes.Count == 0)
-                    {
-                        checkedNodes.Add(node.Tag as TreeNodeData);
-                    }
-                    // Children are looked at only under a checked parent. A checked leaf under an
-                    // unchecked parent is not collected.
-                    if (node.Nodes.Count != 0)
-                    {
-                        checkedNodes.AddRange(GetCheckedNodes(node.Nodes));
-                    }
+                    checkedNodes.Add(node.Tag as TreeNodeData);
                 }
+                checkedNodes.AddRange(GetCheckedNodes(node.Nodes));
             }
             return checkedNodes;
         }
@@ -392,9 +384,9 @@ namespace TeklaApiDLL
                     elementComplexCount[Importable.Supports].Add(ChangeType.SpringCharacteristics, new Tuple<int, List<Identifier>>(0, new List<Identifier>()));
                 }
                 // Same immutable-tuple replacement as for parts: each support adds one to the
-                // SpringCharacteristics count and one default Identifier to its list.
+                // SpringCharacteristics count and the identifier of its analysis node to its list.
                 elementComplexCount[Importable.Supports][ChangeType.SpringCharacteristics] = new Tuple<int, List<Identifier>>(elementComplexCount[Importable.Supports][ChangeType.SpringCharacteristics].Item1 + 1, new List<Identifier>(elementComplexCount[Importable.Supports][ChangeType.SpringCharacteristics].Item2));
-                elementComplexCount[Importable.Supports][ChangeType.SpringCharacteristics].Item2.Add(new Identifier());
+                elementComplexCount[Importable.Supports][ChangeType.SpringCharacteristics].Item2.Add(supportData.Item2.ID);
             }
 
 
