@@ -537,21 +537,21 @@ namespace TeklaApiDLL
                         {
                             var edges = anPart.AnalysisArea.Area.Edges;
                             // The outer contour and hole positions are joined into one list in the
-                            // same order as the edges. Edge i runs from points[i] to the next
-                            // point.
+                            // same order as the edges. Edge i runs from points[i] to ends[i], the
+                            // next point of its own loop (the last one wraps to the loop's first).
                             var points = anPart.AnalysisArea.Area.Positions.Select(x => x.Node.Position).ToList();
+                            var ends = points.Skip(1).Concat(points.Take(1)).ToList();
                             foreach (var item in anPart.AnalysisArea.AreaHoles)
                             {
                                 edges.AddRange(item.Edges);
-                                points.AddRange(item.Positions.Select(x => x.Node.Position).ToList());
+                                var holePoints = item.Positions.Select(x => x.Node.Position).ToList();
+                                points.AddRange(holePoints);
+                                ends.AddRange(holePoints.Skip(1).Concat(holePoints.Take(1)));
                             }
                             for (int i = 0; i < edges.Count; i++)
                             {
                                 var edgeStartPoint = points[i];
-                                // The modulo closes the loop, so the last edge ends at the first
-                                // point. Because holes are appended, the last hole edge also wraps
-                                // to points[0].
-                                var edgeEndPoint = points[((i + 1) % edges.Count)];
+                                var edgeEndPoint = ends[i];
                                 // A hinge matches an edge in either direction, with a tolerance of
                                 // 0.01 at both ends.
                                 var hinge = edgeHingeElements.Find(x => ((x.curve.StartPoint.CloseEnough(edgeStartPoint, 0.01) && x.curve.EndPoint.CloseEnough(edgeEndPoint, 0.01)) || (x.curve.StartPoint.CloseEnough(edgeEndPoint, 0.01) && x.curve.EndPoint.CloseEnough(edgeStartPoint, 0.01))));

@@ -60,6 +60,8 @@ namespace TeklaApiDLL
 				List<AnalysisEdge> list = analysisArea.Area.Edges;
 				List<Point> list2 = (from x in analysisArea.Area.Positions
 				select x.Node.Position).ToList<Point>();
+				// End point of each edge: the next node of its own loop, the last wrapping to the first.
+				List<Point> ends = list2.Skip(1).Concat(list2.Take(1)).ToList<Point>();
 				// An area with fewer than three corner nodes is skipped entirely: no loop, no
 				// thickness and no edge hinges come from it.
 				if (list2.Count >= 3)
@@ -72,9 +74,11 @@ namespace TeklaApiDLL
 						if (list3.Count >= 3)
 						{
 							this.AddLoopFromPoints(list3, true);
-							// Hole edges are appended after the outer edges, so the release check
-							// below also covers hole boundaries.
+							// Hole edges and their start and end points are appended after the outer
+							// ones, so the release check below also covers hole boundaries.
 							list.AddRange(analysisAreaPolygon.Edges);
+							list2.AddRange(list3);
+							ends.AddRange(list3.Skip(1).Concat(list3.Take(1)));
 						}
 					}
 					// Thickness is overwritten for each valid area, so the last area with three or
@@ -89,7 +93,7 @@ namespace TeklaApiDLL
 						{
 							EdgeHinge edgeHinge = new EdgeHinge();
 							edgeHinge.StartPoint = list2[i];
-							edgeHinge.EndPoint = list2[(i + 1) % list.Count];
+							edgeHinge.EndPoint = ends[i];
 							edgeHinge.ObjectForUniqueId = list[i];
 							edgeHinge.Ux = new Stiffness(list[i].Connectivity.Connectivity[0], list[i].Connectivity.Spring[0]);
 							edgeHinge.Uy = new Stiffness(list[i].Connectivity.Connectivity[1], list[i].Connectivity.Spring[1]);

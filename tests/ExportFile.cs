@@ -21,6 +21,8 @@ namespace TeklaApiDLL.Tests
         internal bool Workflow;
         internal List<string> HeaderGuids = new List<string>();
         internal int Points, Levels, Combinations, EdgeHinges = -1;
+        /// <summary>Each edge hinge's start and end point (m), six coordinates.</summary>
+        internal List<double[]> HingeEnds = new List<double[]>();
         internal List<Record> Elements = new List<Record>(), Supports = new List<Record>(), LoadCases = new List<Record>(), Links = new List<Record>();
 
         internal ExportFile(string path)
@@ -81,7 +83,8 @@ namespace TeklaApiDLL.Tests
                     for (int i = 0; i < EdgeHinges; i++)
                     {
                         br.ReadInt32(); Utils.ReadStr(br); Utils.ReadStr(br); br.ReadInt32();
-                        br.ReadInt32(); br.ReadByte(); br.ReadInt32(); br.ReadBytes(6 * 8);
+                        br.ReadInt32(); br.ReadByte(); br.ReadInt32();
+                        HingeEnds.Add(new[] { br.ReadDouble(), br.ReadDouble(), br.ReadDouble(), br.ReadDouble(), br.ReadDouble(), br.ReadDouble() });
                         br.ReadBytes(6 * 12);
                     }
                 }

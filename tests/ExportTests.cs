@@ -125,6 +125,19 @@ namespace TeklaApiDLL.Tests
             Assert.Equal(x5.Supports[0].Length + 6 * 12, x7.Supports[0].Length);
         }
 
+        /// <summary>An area with a hole: each released edge is written with the nodes of its own
+        /// loop, the closing outer edge ending at the first outer node.</summary>
+        [Fact]
+        public void EdgeHingesOfAnAreaWithAHoleTakeTheirOwnLoopsNodes()
+        {
+            Fixture.CutSlabHole(modelPath, "FIXED FIXED FIXED FREE FIXED FIXED");
+            Fixture.Answer<MaterialSettings>(form => form.DialogResult = DialogResult.OK);
+            string file = Path.Combine(folder, "hole.axs");
+            Assert.True(Export(file));
+
+            Assert.Equal(new[] { "0 0 3 6 0 3", "0 4 3 0 0 3", "2 3 3 2 1 3" }, new ExportFile(file).HingeEnds.Select(x => string.Join(" ", x)));
+        }
+
         /// <summary>A part whose AXISVM_GUID repeats another's gets a new one, and its own model GUID
         /// as ORIGINAL_GUID, so every element in the file has its own GUID.</summary>
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 
 namespace TeklaApiDLL.Tests
 {
@@ -36,6 +37,25 @@ namespace TeklaApiDLL.Tests
             File.Copy(Path.Combine(RepoRoot, "stubs", "Tekla", "SampleModel.xml"), path, true);
             Tekla.Structures.Model.Model.Open(path);
             return path;
+        }
+
+        /// <summary>Cuts a 2 × 2 m hole (nodes 801-804, edges 811-814) into the open sample model's
+        /// slab area and gives the closing edges of both loops, 245 (106 -> 103) and 814
+        /// ((2000, 3000) -> (2000, 1000)), the connectivity given; opens the model again.</summary>
+        internal static void CutSlabHole(string modelPath, string connectivity)
+        {
+            var doc = XDocument.Load(modelPath);
+            var model = doc.Root.Element("AnalysisModel");
+            doc.Root.SetAttributeValue("lastId", 900);
+            var corners = new[] { "2000 1000", "4000 1000", "4000 3000", "2000 3000" };
+            model.AddFirst(corners.Select((c, i) => new XElement("Node", new XAttribute("id", 801 + i), new XAttribute("at", c + " 3000"),
+                new XAttribute("support", "NONE NONE NONE NONE NONE NONE"), new XAttribute("springs", "0 0 0 0 0 0"))));
+            var area = model.Descendants("Area").Single();
+            area.Add(new XElement("Hole", new XAttribute("nodes", "801 802 803 804"), corners.Select((c, i) => new XElement("Edge", new XAttribute("id", 811 + i)))));
+            foreach (var edge in area.Descendants("Edge").Where(x => (string)x.Attribute("id") == "245" || (string)x.Attribute("id") == "814"))
+                edge.SetAttributeValue("connectivity", connectivity);
+            doc.Save(modelPath);
+            Tekla.Structures.Model.Model.Open(modelPath);
         }
 
         /// <summary>

@@ -336,7 +336,10 @@ namespace Tekla.Structures.Analysis
         internal AnalysisAreaPolygon() { }
 
         public List<AnalysisPosition> Positions { get; internal set; } = new List<AnalysisPosition>();
-        public List<AnalysisEdge> Edges { get; internal set; } = new List<AnalysisEdge>();
+
+        /// <summary>A new list on each read (the plug-in appends hole edges to it); the edges in it are the stored ones.</summary>
+        public List<AnalysisEdge> Edges { get { return new List<AnalysisEdge>(edges); } }
+        internal readonly List<AnalysisEdge> edges = new List<AnalysisEdge>();
     }
 
     public sealed class AnalysisArea : AnalysisObject

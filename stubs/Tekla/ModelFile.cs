@@ -374,7 +374,7 @@ namespace Tekla.Structures.Model
                         for (int i = 0; i < result.Positions.Count; i++)
                         {
                             XElement edge = i < edges.Count ? edges[i] : new XElement("Edge");
-                            result.Edges.Add(new AnalysisEdge { ID = ident(edge), AnalysisModelName = name, Connectivity = ReadConnectivity(edge.Attribute("connectivity") != null ? edge : null) });
+                            result.edges.Add(new AnalysisEdge { ID = ident(edge), AnalysisModelName = name, Connectivity = ReadConnectivity(edge.Attribute("connectivity") != null ? edge : null) });
                         }
                         return result;
                     };
