@@ -1933,7 +1933,8 @@ namespace TeklaApiDLL
                             // is cut after the first break index.
                             if (!actualLength.CloseEnough(nextLength, 1) && j + 1 != usefulReinforcements[i].RebarPositions.Count - 1)
                             {
-                                usefulReinforcements.Add(new UsefulReinforcementImport(reinforcement.ElemIndex, reinforcement.ElemType, usefulReinforcements[i].NominalDiameter, usefulReinforcements[i].NominalDiameter, usefulReinforcements[i].RepresentationId, true));
+                                usefulReinforcements.Add(new UsefulReinforcementImport(reinforcement.ElemIndex, reinforcement.ElemType, usefulReinforcements[i].ActualDiameter, usefulReinforcements[i].AlternativeActualDiameter, usefulReinforcements[i].RepresentationId, true));
+                                usefulReinforcements.Last().SetMaterialGrade(usefulReinforcements[i].MaterialGrade);
                                 actualLength = nextLength;
                                 if (!hosszabb)
                                 {

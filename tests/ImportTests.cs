@@ -31,7 +31,7 @@ namespace TeklaApiDLL.Tests
         /// Unexpected dialogs are closed and listed there too. Returns the importer (disposed) for
         /// a look at what it kept.
         /// </summary>
-        private ImportFromAxis RunImport(int version, Importable[] importables, List<string> offered = null)
+        private ImportFromAxis RunImport(int version, Importable[] importables, List<string> offered = null, Func<string, string> write = null)
         {
             string dir = Fixture.NewScratchFolder(), cwd = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(dir);
@@ -40,7 +40,7 @@ namespace TeklaApiDLL.Tests
                 modelPath = Path.Combine(dir, "model.xml");
                 File.WriteAllText(modelPath, "<TeklaModel lastId=\"0\"><Objects /></TeklaModel>");
                 Model.Open(modelPath);
-                string file = ImportFile.Write(Path.Combine(dir, "in.axs"), version);
+                string file = (write ?? (path => ImportFile.Write(path, version)))(Path.Combine(dir, "in.axs"));
                 using (CloseForms(f => MapMaterials(f, offered ?? new List<string>())))
                 using (var import = new ImportFromAxis(file))
                 {
@@ -174,6 +174,18 @@ namespace TeklaApiDLL.Tests
             Assert.Equal((TSC.MaterialItem.MaterialItemTypeEnum.MATERIAL_MISC, 7e7), (fancy.Type, fancy.ModulusOfElasticity));
             var recognition = new MaterialRecognitionData(Constants.GetMaterialRecognitionFilePath()).List.Single(r => r.TeklaName == "S235JR");
             Assert.Equal(("S235", MaterialRecognitionType.User), (recognition.AxisMaterial.Name, recognition.RecognitionType));
+        }
+
+        /// <summary>Stirrups of an 8 m beam in three spacing zones (100, 200 and 100 mm) become a
+        /// group per zone, each with the set's size, grade and bending radius.</summary>
+        [Fact]
+        public void ZonedStirrupsSplitIntoGroupsThatKeepSizeGradeAndRadius()
+        {
+            var at = Enumerable.Range(1, 10).Select(i => i * 0.1).Concat(Enumerable.Range(1, 30).Select(i => 1 + i * 0.2)).Concat(Enumerable.Range(0, 9).Select(i => 7.1 + i * 0.1));
+            RunImport(7, new[] { Importable.Beams, Importable.Reinforcement }, write: path => ImportFile.Write(path, beamLength: 8, stirrupsAt: at.ToArray()));
+            var groups = SavedObjects().OfType<RebarGroup>().Where(g => ((Part)g.Father).Name == "BEAM")
+                .Select(g => $"{g.Spacings[0]} {g.Size} {g.Grade} {g.RadiusValues[0]} {g.StartPoint.X:0}-{g.EndPoint.X:0}");
+            Assert.Equal(new[] { "10 8 B500B 20 100-1000", "30 8 B500B 20 1200-7000", "9 8 B500B 20 7100-7900" }, groups);
         }
 
         /// <summary>A later version and a wrong second number are refused with their message; so
