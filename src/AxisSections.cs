@@ -22,7 +22,7 @@ namespace TeklaApiDLL
         }
 
         /// <summary>
-        /// Adds one entry per type node to the list, which is appended to and not cleared. Every
+        /// Adds each type node's name to the list, which is appended to and not cleared. Every
         /// node must have a TypeName attribute.
         /// </summary>
         internal bool GetTypes(ref List<string> List)
@@ -37,7 +37,7 @@ namespace TeklaApiDLL
                 while (Node != null)
                 {
                     Value = Node.Attributes["TypeName"].Value;
-                    List.Add(ZString);
+                    List.Add(Value);
                     Node = Node.NextSibling;
                 }
                 return true;

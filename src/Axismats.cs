@@ -117,9 +117,8 @@ namespace TeklaApiDLL
         /// <returns>True, if the material was found, otherwise false</returns>
         internal bool GetMaterial(string name, out AxisMaterial axisMaterial)
         {
-            // The existence check is case sensitive while the selection below is case insensitive,
-            // so a name only found with different casing returns false.
-            if (!materials.Exists(x => x.Name == name))
+            // The existence check and the selection below are both case insensitive.
+            if (!materials.Exists(x => x.Name.ToLower() == name.ToLower()))
             {
                 axisMaterial = null;
                 return false;

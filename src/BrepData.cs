@@ -15,7 +15,7 @@ namespace TeklaApiDLL {
         private List<CurveLoop> faces = new List<CurveLoop>();
         private List<Point> curvePoints;
         private JustificationParams justification;
-        public BrepData(Part element, WorkPlaneHandler workPlaneHandler, LevelsData levelsData, bool workflowCompatible) : base(element, workPlaneHandler, levelsData, workflowCompatible) {
+        public BrepData(Part element, WorkPlaneHandler workPlaneHandler, LevelsData levelsData, bool workflowCompatible, MaterialRecognitionData materialRecognitionData) : base(element, workPlaneHandler, levelsData, workflowCompatible, materialRecognitionData) {
             justification = new JustificationParams(default(AnalysisBar.CardinalPointEnum));
             curvePoints = element.GetReferenceLine(false).Cast<Point>().ToList();
 
@@ -62,11 +62,10 @@ namespace TeklaApiDLL {
         }
 
         private void WriteAxis(BinaryWriter bw) {
-            // The count 1 and the byte 0 lead the axis block. The hash comes from the list object,
-            // not its points, so it differs between runs.
+            // The count 1 and the byte 0 lead the axis block, then the point count and the points.
             bw.Write(1);
             bw.Write((byte)0);
-            bw.Write(curvePoints.GetHashCode());
+            bw.Write(curvePoints.Count);
 
             foreach (var point in curvePoints) {
                 Utils.WritePoint(point, bw);

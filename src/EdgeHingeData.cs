@@ -20,12 +20,12 @@ namespace TeklaApiDLL {
         }
 
         /// <summary>
-        /// Same layout as the BrepData axis: count 1, byte 0, list hash, then exactly two points.
+        /// Same layout as the BrepData axis: count 1, byte 0, point count 2, then the two points.
         /// </summary>
         private void WriteCurve(BinaryWriter bw) {
             bw.Write(1);
             bw.Write((byte)0);
-            bw.Write(curvePoints.GetHashCode());
+            bw.Write(curvePoints.Count);
 
             foreach (var point in curvePoints) {
                 Utils.WritePoint(point, bw);

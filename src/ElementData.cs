@@ -57,7 +57,7 @@ namespace TeklaApiDLL {
             }
         }
 
-        internal ElementData(Part element, WorkPlaneHandler workPlaneHandler, LevelsData levelsData, bool workflowCompatible) : base(element, levelsData) {
+        internal ElementData(Part element, WorkPlaneHandler workPlaneHandler, LevelsData levelsData, bool workflowCompatible, MaterialRecognitionData materialRecognitionData) : base(element, levelsData) {
             ModelPart = element;
             Name = element.Name;
             Category = Utils.ConvertModelPartToRevitCategory(element);

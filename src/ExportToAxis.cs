@@ -298,8 +298,8 @@ namespace TeklaApiDLL
 
             AnalysisObjectEnumerator enumerator = this.analModel.AnalysisParts;
             // The 1.1 factor leaves headroom beyond the part loop for the later steps. For 100
-            // parts this gives 110.
-            fullProgress = Convert.ToInt32(enumerator.GetSize() * 1.1);
+            // parts this gives 110; a model with no parts gets 1, so the percentage is defined.
+            fullProgress = Math.Max(1, Convert.ToInt32(enumerator.GetSize() * 1.1));
             while (enumerator.MoveNext())
             {
                 AnalysisPart part = enumerator.Current as AnalysisPart;
@@ -366,7 +366,7 @@ namespace TeklaApiDLL
             foreach (var part in parts)
             {
                 if(!(part is Beam) || (!((part as Beam).Type is Beam.BeamTypeEnum.BEAM_TYPE_WELD_PLANE || (part as Beam).Type is Beam.BeamTypeEnum.BEAM_TYPE_WELD_POLYGON)))
-                    this.structuralElements.Add(new BrepData(part, this.model.GetWorkPlaneHandler(), this.levelsData, this.workflowCompatible));
+                    this.structuralElements.Add(new BrepData(part, this.model.GetWorkPlaneHandler(), this.levelsData, this.workflowCompatible, this.materialRecognitionData));
             }
         }
         

@@ -560,16 +560,16 @@ namespace TeklaApiDLL
                                     for (int j = 0; j < 6; j++)
                                     {
                                         // Each of the six hinge components is mapped as follows:
-                                        // stiffness 0 becomes FIX, 1e+8 or more becomes FREE, and
+                                        // stiffness 0 becomes FREE, 1e+8 or more becomes FIX, and
                                         // anything in between becomes ELASTIC_CONNECTION. The raw
                                         // value is always stored as the spring.
                                         if (hinge.MerevsegErtekek[j].CloseEnough(0))
                                         {
-                                            edges[i].Connectivity.Connectivity[j] = TSA.AnalysisConnectivity.ConnectivityEnum.FIX;
+                                            edges[i].Connectivity.Connectivity[j] = TSA.AnalysisConnectivity.ConnectivityEnum.FREE;
                                         }
                                         else if (hinge.MerevsegErtekek[j] >= 1e+8)
                                         {
-                                            edges[i].Connectivity.Connectivity[j] = TSA.AnalysisConnectivity.ConnectivityEnum.FREE;
+                                            edges[i].Connectivity.Connectivity[j] = TSA.AnalysisConnectivity.ConnectivityEnum.FIX;
                                         }
                                         else
                                         {
@@ -929,6 +929,7 @@ namespace TeklaApiDLL
                 {
                     // The hole plates take the new thickness too, so they still cut through.
                     ChangeThicknessOfContourPlate(op as TSM.ContourPlate, h, prevThickness);
+                    (op as TSM.ContourPlate).Modify();
                 }
             }
 

@@ -264,6 +264,7 @@ namespace TeklaApiDLL
                     }
                     else toolTip1.SetToolTip(tvImportedMaterials, "");
                 }
+                else if (node.Tag == null) toolTip1.SetToolTip(tvImportedMaterials, "");
             }
             else toolTip1.SetToolTip(tvImportedMaterials, "");
             toolTip1.Tag = node;

@@ -548,6 +548,8 @@ namespace TeklaApiDLL
 
                 InsertedId = myBeam.Identifier;
             }
+            else
+                return null;
 
             return myBeam;
         }
@@ -657,7 +659,9 @@ namespace TeklaApiDLL
             }
 
 
-            polyBeam.Insert();
+            // A part that the model refuses is not returned, so nothing is attached to it.
+            if (!polyBeam.Insert())
+                return null;
 
             InsertedId = polyBeam.Identifier;
 

@@ -26,6 +26,8 @@ namespace TeklaApiDLL
 
 		bool partOfLoadCase = true;
 
+		private static readonly Random random = new Random();
+
 		internal LoadAction(AnalysisDecomposedLoad decomposedLoad, LevelsData levelsData, TargetVersion targetVersion) : base(decomposedLoad, levelsData, targetVersion)
 		{
 			Name = "LoadAction" + decomposedLoad.ID.ID;
@@ -37,9 +39,9 @@ namespace TeklaApiDLL
 			loadCategory = "dead loads";
 			loadNatureName = "dead";
 			worksOnElement = decomposedLoad.ObjectAttachedToID;
-			// A new Random per call is seeded from the clock, so actions built in quick succession
-			// can share the same id.
-			workPlaneId = new Tekla.Structures.Identifier((new Random()).Next(0, 1000000));
+			// One generator serves all actions, so actions built in quick succession get their own
+			// ids.
+			workPlaneId = new Tekla.Structures.Identifier(random.Next(0, 1000000));
 			orientation = LoadOrientation.Project;
 		}
 

@@ -97,6 +97,11 @@ namespace TeklaApiDLL
 			actionType = ActionType.Line;
 			locationType = LocationType.Curve;
 
+			if (memberIdToAnalysisIdMap.ContainsKey(worksOnElement.ID))
+			{
+				worksOnElement = new Tekla.Structures.Identifier(memberIdToAnalysisIdMap[worksOnElement.ID]);
+			}
+
 			startPoint = lineLoad.Positions[0];
 			endPoint = lineLoad.Positions[1];
 

@@ -269,6 +269,7 @@ namespace TeklaApiDLL
             rC_b1 = startProfile.rC_b1;
             rC_b2 = startProfile.rC_b2;
             ra = startProfile.ra;
+            rb2 = startProfile.rb2;
 
             rh2 = endProfile.rh;
             if (startProfile.ProfileItemType == Tekla.Structures.Catalogs.ProfileItem.ProfileItemTypeEnum.PlateProfileItemType ||
@@ -536,7 +537,7 @@ namespace TeklaApiDLL
                             Parameters.Add("HEIGHT", this.rh);
                             Parameters.Add("ROUNDING_RADIUS_1", this.rr1);
                             Parameters.Add("ROUNDING_RADIUS_2", 0);
-                            Parameters.Add("FLANGE_SLOPE_RATION", 0);
+                            Parameters.Add("FLANGE_SLOPE_RATIO", 0);
                         }
                         Parameters.Add("WIDTH", this.rb);
                         Parameters.Add("WEB_THICKNESS", this.rv);
@@ -553,7 +554,7 @@ namespace TeklaApiDLL
                         Parameters.Add("FLANGE_THICKNESS", rt);
                         Parameters.Add("ROUNDING_RADIUS_1", rr1);
                         Parameters.Add("ROUNDING_RADIUS_2", 0);
-                        Parameters.Add("FLANGE_SLOPE_RATION", 0);
+                        Parameters.Add("FLANGE_SLOPE_RATIO", 0);
                         break;
                     }
                 case ProfileType.T:
@@ -704,7 +705,7 @@ namespace TeklaApiDLL
         /// <summary>
         /// Returns a string only for parametric rectangles; every other case returns an empty
         /// string. For example, rb = 100, rh = 200, rb2 = 100 and rh2 = 300 give
-        /// "PRMDAS100*200-100*300-0*0".
+        /// "PRMDAS100*200-100*300-0*0", with a decimal point on any system locale.
         /// </summary>
         internal string ToParametricString()
         {
@@ -713,7 +714,7 @@ namespace TeklaApiDLL
 
             if (ProfileItemType == Tekla.Structures.Catalogs.ProfileItem.ProfileItemTypeEnum.RectangleProfileItemType)
             {
-                return string.Format("PRMDAS{0}*{1}-{2}*{3}-0*0", rb, rh, rb2, rh2);
+                return string.Format(System.Globalization.CultureInfo.InvariantCulture, "PRMDAS{0}*{1}-{2}*{3}-0*0", rb, rh, rb2, rh2);
             }
 
             return "";

@@ -95,7 +95,7 @@ namespace TeklaApiDLL
         public int ElemIndex { get; private set; }
         public ElementType ElemType { get; private set; }
         public List<List<ContourPoint>> RebarPositions { get; private set; } = new List<List<ContourPoint>>();
-        public int NominalDiameter { get; private set; }
+        public int NominalDiameter { get; protected set; }
         public int ActualDiameter { get; private set; }
         public int AlternativeActualDiameter { get; private set; }
         public Vector DirectionVector { get; private set; }
@@ -408,11 +408,12 @@ namespace TeklaApiDLL
         public List<List<ContourPoint>> ContourPointsList { get; private set; }
 
         /// <summary>
-        /// The one diameter is passed as both actual and alternative diameter, and it still passes
-        /// through the actual-to-nominal table.
+        /// The one diameter is passed as both actual and alternative diameter; it is already
+        /// nominal, so it is kept as the nominal diameter and not mapped again.
         /// </summary>
         public UsefulTaperedRebarGroupImport(int elemIndex, ElementType elemType, double nominalDiameter, int repId, List<List<ContourPoint>> contourPointsList, bool isTopRebar) : base(elemIndex, elemType, nominalDiameter, nominalDiameter, repId, isTopRebar)
         {
+            NominalDiameter = Convert.ToInt32(nominalDiameter);
             ContourPointsList = contourPointsList;
         }
     }

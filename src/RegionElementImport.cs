@@ -299,8 +299,8 @@ namespace TeklaApiDLL
 		}
 
 		/// <summary>
-		/// The wall axis runs through the first two contour points found at the lowest Z; it needs
-		/// at least two points there.
+		/// The wall axis runs through the first two contour points found at the lowest Z, within
+		/// 0.01 of each other; it needs at least two points there.
 		/// </summary>
 		private void CalculateWallBeamPoints()
 		{
@@ -309,12 +309,12 @@ namespace TeklaApiDLL
 
 			foreach (var item in Contours[0].ContourPoints)
 			{
-				if (((Point)item).Z < minZ)
+				if (((Point)item).Z < minZ - 0.01)
 				{
 					leftPoints = new List<Point>() { (Point)item };
 					minZ = ((Point)item).Z;
 				}
-				else if (((Point)item).Z == minZ)
+				else if (Utils.CloseEnough(((Point)item).Z, minZ))
 				{
 					leftPoints.Add((Point)item);
 				}
@@ -466,8 +466,9 @@ namespace TeklaApiDLL
 
 		/// <summary>
 		/// Walls are made as panel beams along the bottom axis, with a "height*thickness" profile.
+		/// As for plates, a value of -1 for material or thickness keeps the old wall's value.
 		/// </summary>
-		private Beam InsertWall(List<MaterialImport> materials)
+		private Beam InsertWall(List<MaterialImport> materials, Beam oldWall = null)
 		{
 			Beam insertedWall = new Beam(Beam.BeamTypeEnum.PANEL)
 			{
@@ -475,7 +476,11 @@ namespace TeklaApiDLL
 				EndPoint = WallAxis.EndPoint
 			};
 
-			if (materials.Find(x => x.MaterialIndex == MaterialIndex).AssignedMaterial != null)
+			if (MaterialIndex == -1 && oldWall != null)
+			{
+				insertedWall.Material.MaterialString = oldWall.Material.MaterialString;
+			}
+			else if (materials.Find(x => x.MaterialIndex == MaterialIndex).AssignedMaterial != null)
 			{
 				insertedWall.Material.MaterialString = materials.Find(x => x.MaterialIndex == MaterialIndex).AssignedMaterial.MaterialName;
 			}
@@ -484,7 +489,8 @@ namespace TeklaApiDLL
 				insertedWall.Material.MaterialString = materials.Find(x => x.MaterialIndex == MaterialIndex).Name;
 			}
 
-			insertedWall.Profile.ProfileString = Utils.FormatRegionProfileString(Height.ToString() + "*" + Thickness.ToString());
+			string thickness = Thickness == -1 && oldWall != null ? oldWall.Profile.ProfileString.Split('*')[1] : Thickness.ToString();
+			insertedWall.Profile.ProfileString = Utils.FormatRegionProfileString(Height.ToString() + "*" + thickness);
 
 			insertedWall.Position.Depth = Position.DepthEnum.FRONT;
 			insertedWall.Position.Plane = Position.PlaneEnum.MIDDLE;
@@ -560,7 +566,7 @@ namespace TeklaApiDLL
 		internal override void Insert(List<MaterialImport> materials, List<ProfileImport> profiles, Part oldPart = null, List<ChangeType> rejectedChanges = null)
 		{
 			// Rejected changes are applied before insertion, so the -1 markers steer InsertPlate
-			// toward the old part's values.
+			// and InsertWall toward the old part's values.
 			if (rejectedChanges == null) rejectedChanges = new List<ChangeType>();
 
 			foreach (ChangeType change in rejectedChanges)
@@ -582,7 +588,7 @@ namespace TeklaApiDLL
 			Part insertedPart;
 			if (isWall)
 			{
-				insertedPart = InsertWall(materials);
+				insertedPart = InsertWall(materials, oldPart as Beam);
 			}
 			else
 			{

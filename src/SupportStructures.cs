@@ -125,11 +125,10 @@ namespace TeklaApiDLL
 
         private void WriteAxis(BinaryWriter bw)
         {
-            // Axis block: a count of 1, a zero type byte, then an id and the points. The id is the
-            // list's hash code, which varies from run to run.
+            // Axis block: a count of 1, a zero type byte, then the point count and the points.
             bw.Write(1);
             bw.Write((byte)0);
-            bw.Write(curvePoints.GetHashCode());
+            bw.Write(curvePoints.Count);
             foreach (Point point in curvePoints)
             {
                 Utils.WritePoint(point, bw);

@@ -248,8 +248,15 @@ namespace TeklaApiDLL
 
                 // Aims the third point at the arc's midpoint: the chord bisector scaled by the
                 // radius, flipped to the opposite side when the sweep angle phi exceeds pi. The
-                // three-point Arc constructor then reproduces the original sweep.
-                Point testPoint = (Point)(new Vector(rTest + nTest).GetNormal() * dist) + center;
+                // three-point Arc constructor then reproduces the original sweep. A half circle has
+                // no bisector; its midpoint is a quarter turn from the start about the normal.
+                Vector bisector = new Vector(rTest + nTest);
+                if (bisector.GetLength() < 0.01)
+                {
+                    bisector = normal.Cross(new Vector(rTest));
+                    dist = b;
+                }
+                Point testPoint = (Point)(bisector.GetNormal() * dist) + center;
 
                 ICurve arc;
                 try
@@ -258,9 +265,9 @@ namespace TeklaApiDLL
                 }
                 catch (Exception)
                 {
-                    // Any exception from the three-point constructor yields this fixed unit arc,
-                    // so the reader keeps its stream position and the caller always gets a curve.
-                    arc = new Arc(new Point(1, 0, 0), new Point(0, 1, 0), new Point(0, 0, 1));
+                    // Points that give no arc are joined by a straight segment between the real
+                    // ends, so the reader keeps its stream position and the caller gets a curve.
+                    arc = new LineSegment(startPoint, endPoint);
                 }
 
                 return arc;
@@ -387,11 +394,11 @@ namespace TeklaApiDLL
             {
                 if (part is Beam beam)
                 {
-                    if (beam.Type == Beam.BeamTypeEnum.COLUMN || beam.Type == Beam.BeamTypeEnum.STRIP_FOOTING)
+                    if (beam.Type == Beam.BeamTypeEnum.COLUMN)
                     {
                         return RevitCategory.OST_StructuralColumns;
                     }
-                    else if (beam.Type == Beam.BeamTypeEnum.PAD_FOOTING)
+                    else if (beam.Type == Beam.BeamTypeEnum.PAD_FOOTING || beam.Type == Beam.BeamTypeEnum.STRIP_FOOTING)
                     {
                         return RevitCategory.OST_StructuralFoundation;
                     }
@@ -734,8 +741,9 @@ namespace TeklaApiDLL
         /// </summary>
         internal static bool CloseEnough(this List<ContourPoint> list1, List<ContourPoint> list2, double acceptableDifference = 0.01)
         {
-            // Only list1's length is iterated. If list2 is shorter, an index exception is thrown.
-            // If list2 is longer, its extra points are ignored.
+            // Lists of different lengths are different contours.
+            if (list1.Count != list2.Count)
+                return false;
             for (var n = 0; n < list1.Count; n++)
             {
                 if (!CloseEnough(list1[n], list2[n], acceptableDifference))
@@ -753,9 +761,9 @@ namespace TeklaApiDLL
         internal static double SignedAngleBetweenVectors(Vector v1, Vector v2, Vector vn)
         {
             // Acos of the dot product of the unit vectors gives 0 to pi. The sign comes from which
-            // side of vn the cross product lies on. Floating error that pushes the dot past ±1
-            // makes Acos return NaN.
-            double acos = Math.Acos(v1.GetNormal().Dot(v2.GetNormal()));
+            // side of vn the cross product lies on. The dot is clamped to ±1, since floating error
+            // can push it past and Acos would return NaN.
+            double acos = Math.Acos(Math.Max(-1, Math.Min(1, v1.GetNormal().Dot(v2.GetNormal()))));
             Vector crossProduct = v1.Cross(v2);
             if (vn.Dot(crossProduct) < 0) acos = -acos;
             double deg = acos * 180 / Math.PI;

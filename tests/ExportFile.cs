@@ -16,6 +16,9 @@ namespace TeklaApiDLL.Tests
             internal int Tag, Category;
             internal string Id, Name, Material;
             internal long Length;
+            internal bool Brep;
+            /// <summary>The point count of a brep's two-point axis block.</summary>
+            internal int AxisCount;
         }
 
         internal bool Workflow;
@@ -83,7 +86,8 @@ namespace TeklaApiDLL.Tests
                     for (int i = 0; i < EdgeHinges; i++)
                     {
                         br.ReadInt32(); Utils.ReadStr(br); Utils.ReadStr(br); br.ReadInt32();
-                        br.ReadInt32(); br.ReadByte(); br.ReadInt32();
+                        br.ReadInt32(); br.ReadByte();
+                        Assert.Equal(2, br.ReadInt32());
                         HingeEnds.Add(new[] { br.ReadDouble(), br.ReadDouble(), br.ReadDouble(), br.ReadDouble(), br.ReadDouble(), br.ReadDouble() });
                         br.ReadBytes(6 * 12);
                     }
@@ -112,9 +116,14 @@ namespace TeklaApiDLL.Tests
             br.ReadInt32();
             if (tag == 3)
             {
-                br.ReadBoolean(); br.ReadBoolean();
+                br.ReadBoolean(); record.Brep = br.ReadBoolean();
                 if (br.ReadBoolean() && br.ReadBoolean())
                     record.Material = Utils.ReadStr(br);
+            }
+            if (record.Brep)
+            {
+                br.BaseStream.Position = end - 2 * 24 - 4;
+                record.AxisCount = br.ReadInt32();
             }
             br.BaseStream.Position = end;
             return record;

@@ -2,6 +2,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Tekla.Structures;
 using Tekla.Structures.Model;
 using Xunit;
@@ -136,6 +137,33 @@ namespace TeklaApiDLL.Tests
             Assert.True(Export(file));
 
             Assert.Equal(new[] { "0 0 3 6 0 3", "0 4 3 0 0 3", "2 3 3 2 1 3" }, new ExportFile(file).HingeEnds.Select(x => string.Join(" ", x)));
+        }
+
+        /// <summary>A strip footing is written as a foundation, as a pad footing is; a part whose
+        /// analysis part has no bars or areas is written as a brep with its saved material
+        /// recognition and its two-point axis.</summary>
+        [Fact]
+        public void FootingsAreFoundationsAndPartsWithoutAnalysisGeometryAreBreps()
+        {
+            var doc = XDocument.Load(modelPath);
+            doc.Descendants("Beam").Single(x => (string)x.Attribute("id") == "4").SetAttributeValue("type", "STRIP_FOOTING");
+            var edge = XElement.Parse("<Beam id=\"6\" type=\"BEAM\" start=\"0 4000 3000\" end=\"6000 4000 3000\" name=\"BEAM\" class=\"3\" profile=\"IPE300\" material=\"S355JR\" />");
+            doc.Root.Element("Objects").Add(edge);
+            doc.Root.Element("AnalysisModel").Add(new XElement("Part", new XAttribute("id", 205), new XAttribute("partId", 6)));
+            doc.Save(modelPath);
+            Model.Open(modelPath);
+            var recognitions = new MaterialRecognitionData(Constants.GetMaterialRecognitionFilePath());
+            new AxisMaterials().GetMaterial("S275", out AxisMaterial s275);
+            recognitions.AddData(new MaterialRecognition("S355JR", s275, MaterialRecognitionType.User));
+            recognitions.SaveData();
+            Fixture.Answer<MaterialSettings>(form => form.DialogResult = DialogResult.OK);
+            string file = Path.Combine(folder, "kinds.axs");
+            Assert.True(Export(file));
+
+            var read = new ExportFile(file);
+            Assert.Equal((int)RevitCategory.OST_StructuralFoundation, read.Elements.Single(x => x.Id == "231").Category);
+            var brep = read.Elements.Single(x => x.Brep);
+            Assert.Equal(("S275", 2), (brep.Material, brep.AxisCount));
         }
 
         /// <summary>A part whose AXISVM_GUID repeats another's gets a new one, and its own model GUID

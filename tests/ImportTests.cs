@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -186,6 +187,39 @@ namespace TeklaApiDLL.Tests
             var groups = SavedObjects().OfType<RebarGroup>().Where(g => ((Part)g.Father).Name == "BEAM")
                 .Select(g => $"{g.Spacings[0]} {g.Size} {g.Grade} {g.RadiusValues[0]} {g.StartPoint.X:0}-{g.EndPoint.X:0}");
             Assert.Equal(new[] { "10 8 B500B 20 100-1000", "30 8 B500B 20 1200-7000", "9 8 B500B 20 7100-7900" }, groups);
+        }
+
+        /// <summary>A wall standing on a level, whose bottom corners differ in Z by rounding noise,
+        /// is laid along its bottom edge.</summary>
+        [Fact]
+        public void WallOnALevelIsLaidAlongItsBottomEdgeDespiteRoundingNoise()
+        {
+            RunImport(7, new[] { Importable.Walls }, write: path => ImportFile.Write(path, wallBase: 3, wallNoise: 1e-16));
+            Assert.Equal("PANEL 11 3000*200 C30/37 (0.000, 10000.000, 3000.000)-(6000.000, 10000.000, 3000.000)", Line(SavedObjects().OfType<Beam>().Single()));
+        }
+
+        /// <summary>Members whose end section differs get a tapered section: an IFB keeps its
+        /// second flange width, and a rectangle of fractional size gets its parametric string with
+        /// decimal points on a system that writes decimal commas.</summary>
+        [Fact]
+        public void TaperedMembersKeepTheirSectionsOnADecimalCommaSystem()
+        {
+            var frame = new ImportFile.Frame();
+            frame.Sections["IFB 1"] = new[] { 0.2, 0.3, 0.2, 0.3, 0.01, 0.015, (int)ProfileType.IFB, 0.15 };
+            frame.Sections["IFB 2"] = new[] { 0.2, 0.5, 0.2, 0.5, 0.01, 0.015, (int)ProfileType.IFB, 0.15 };
+            frame.Sections["R 1"] = new[] { 0.0625, 0.3, 0.0625, 0.3, 0, 0, (int)ProfileType.Teglalap };
+            frame.Sections["R 2"] = new[] { 0.0625, 0.4, 0.0625, 0.4, 0, 0, (int)ProfileType.Teglalap };
+            frame.Bars.Add(new ImportFile.Bar { Guid = "ifb", Profile = "IFB 1", EndProfile = "IFB 2", Start = new[] { 0.0, 0, 3 }, End = new[] { 6.0, 0, 3 } });
+            frame.Bars.Add(new ImportFile.Bar { Guid = "rectangle", Profile = "R 1", EndProfile = "R 2", Start = new[] { 0.0, 4, 3 }, End = new[] { 6.0, 4, 3 } });
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            ImportFromAxis import;
+            try { import = RunImport(7, new[] { Importable.Beams }, write: path => ImportFile.Write(path, frame)); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+
+            var ifb = Field<List<ProfileImport>>(import, "profiles").Single(p => p.ProfileType == ProfileType.IFB && p.Parameters.ContainsKey("HEIGHT_2"));
+            Assert.Equal((300, 500, 150), (ifb.Parameters["HEIGHT_1"], ifb.Parameters["HEIGHT_2"], ifb.Parameters["FLANGE_WIDTH_2"]));
+            Assert.Contains("PRMDAS62.5*300-62.5*400-0*0", SavedObjects().OfType<Beam>().Select(b => b.Profile.ProfileString));
         }
 
         /// <summary>A later version and a wrong second number are refused with their message; so

@@ -20,16 +20,18 @@ namespace TeklaApiDLL.Tests
         }
 
         /// <summary>An arc record (vertex ids, centre, normal, sweep, third point) gives the arc
-        /// through both ends on the side the sweep angle tells.</summary>
+        /// through both ends on the side the sweep angle tells; a half circle turns about the
+        /// normal.</summary>
         [Theory]
-        [InlineData(System.Math.PI / 2, 1)]
-        [InlineData(3 * System.Math.PI / 2, -1)]
-        public void ReadCurveBuildsTheArcOnTheSideOfItsSweep(double sweep, int side)
+        [InlineData(System.Math.PI / 2, 1, 2)]
+        [InlineData(3 * System.Math.PI / 2, -1, 2)]
+        [InlineData(System.Math.PI, 1, 4)]
+        public void ReadCurveBuildsTheArcOnTheSideOfItsSweep(double sweep, int side, int end)
         {
-            var vertices = new List<Point> { new Point(), new Point(1000, 0, 0), new Point(0, 1000, 0), new Point(0, 0, 0) };
+            var vertices = new List<Point> { new Point(), new Point(1000, 0, 0), new Point(0, 1000, 0), new Point(0, 0, 0), new Point(-1000, 0, 0) };
             var ms = new MemoryStream();
             var bw = new BinaryWriter(ms, Encoding.Unicode);
-            bw.Write(1); bw.Write(2); bw.Write((byte)LineTypeImport.Arc);
+            bw.Write(1); bw.Write(end); bw.Write((byte)LineTypeImport.Arc);
             bw.Write(3);
             WritePointM(bw, 0, 0, 1);
             bw.Write(sweep);
@@ -40,12 +42,32 @@ namespace TeklaApiDLL.Tests
             var br = Reader(ms);
             var arc = Assert.IsType<Arc>(Utils.ReadCurve(br, vertices));
             Assert.True(Utils.CloseEnough(arc.StartPoint, vertices[1]));
-            Assert.True(Utils.CloseEnough(arc.EndPoint, vertices[2]));
+            Assert.True(Utils.CloseEnough(arc.EndPoint, vertices[end]));
             Assert.Equal(1000, arc.Radius, 3);
             Assert.Equal(side, System.Math.Sign(arc.Normal.Z));
             Assert.True(Utils.CloseEnough(arc.CenterPoint, new Point(0, 0, 0)));
             var line = Assert.IsType<LineSegment>(Utils.ReadCurve(br, vertices));
             Assert.True(Utils.CloseEnough(line.EndPoint, vertices[2]));
+        }
+
+        /// <summary>Parallel and antiparallel vectors make 0 and 180 degrees, also where the dot
+        /// product of their unit vectors rounds past one.</summary>
+        [Fact]
+        public void SignedAngleOfParallelVectorsIsAnAngle()
+        {
+            var v = new Vector(0.1, 0.1, 3);
+            Assert.Equal(0, Utils.SignedAngleBetweenVectors(v, v, new Vector(1, 0, 0)), 6);
+            Assert.Equal(180, System.Math.Abs(Utils.SignedAngleBetweenVectors(v, -1 * v, new Vector(1, 0, 0))), 6);
+        }
+
+        /// <summary>The section table lists its types by name.</summary>
+        [Fact]
+        public void AxisSectionsListTheirTypeNames()
+        {
+            var types = new List<string>();
+            Assert.True(new AxisSections().GetTypes(ref types));
+            Assert.Equal("I", types[0]);
+            Assert.DoesNotContain("", types);
         }
 
         /// <summary>A section is read as its polygons (in the layout CurveLoop writes on export)
