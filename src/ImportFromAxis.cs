@@ -2179,6 +2179,7 @@ namespace TeklaApiDLL
 
 
                         usefulReinforcements.Add(new UsefulTaperedRebarGroupImport(pair.Key.ElemIndex, usefulReinforcements[pair.Value[maxDist.Maxi]].ElemType, pair.Key.Diameter, usefulReinforcements[pair.Value[maxDist.Maxi]].RepresentationId, taperedRebars, pair.Key.IsTopReinforcement));
+                        usefulReinforcements.Last().SetMaterialGrade(usefulReinforcements[pair.Value[maxDist.Maxi]].MaterialGrade);
 
 
                         for (int i = 0; i < sortedIndexes.Count; i++)

@@ -222,6 +222,17 @@ namespace TeklaApiDLL.Tests
             Assert.Contains("PRMDAS62.5*300-62.5*400-0*0", SavedObjects().OfType<Beam>().Select(b => b.Profile.ProfileString));
         }
 
+        /// <summary>Parallel plate bars of three evenly changing lengths become one tapered group
+        /// (first and last shape) that keeps the bars' size and grade.</summary>
+        [Fact]
+        public void PlateBarsOfChangingLengthFormATaperedGroupOfTheirSizeAndGrade()
+        {
+            var bars = new[] { 5.5, 5.0, 4.5 }.Select((x, i) => new[] { new[] { 0.5, 0.5 + i * 0.5, 3.05 }, new[] { x, 0.5 + i * 0.5, 3.05 } }).ToArray();
+            RunImport(7, new[] { Importable.SlabsAndPlates, Importable.Reinforcement }, write: path => ImportFile.Write(path, plateBars: bars));
+            var group = SavedObjects().OfType<RebarGroup>().Single();
+            Assert.Equal(("8", "B500B", 2), (group.Size, group.Grade, group.Polygons.Count));
+        }
+
         /// <summary>A later version and a wrong second number are refused with their message; so
         /// is a file that ends inside the header. The message box is closed by the timer; its text
         /// is read from Mono's message box form.</summary>
