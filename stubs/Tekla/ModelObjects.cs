@@ -66,6 +66,13 @@ namespace Tekla.Structures.Model
         {
             ModelData data = ModelData.Current;
             int index = IndexIn(data, Identifier);
+            // An operative part is kept by its boolean: modifying it changes the boolean's copy.
+            BooleanPart holder = index < 0 && Identifier.ID != 0 ? data.Objects.OfType<BooleanPart>().FirstOrDefault(x => x.OperativePart?.Identifier.ID == Identifier.ID) : null;
+            if (holder != null && Prepare(data))
+            {
+                holder.OperativePart = (Part)CopyObject();
+                return true;
+            }
             if (index < 0 || !Prepare(data))
                 return false;
             ModelObject stored = data.Objects[index];
