@@ -9,7 +9,7 @@ namespace TeklaApiDLL
     /// four Booleans, then the curves as Utils.WriteCurves writes them: Int32 count, and per curve
     /// Byte kind (0 line, 1 arc), Int32 id, then for a line Point start, Point end; for an arc
     /// Point centre, Point start, Point end, Vector normal, Double radius. Only X and Y of the
-    /// points are used. Roundings are filled later by Utils.ReadSection.
+    /// points and Z of the normal are used. Roundings are filled later by Utils.ReadSection.
     /// </summary>
     internal class CustomPolygon
     {
@@ -50,10 +50,10 @@ namespace TeklaApiDLL
                 br.ReadDouble();
                 if (isArc)
                 {
-                    for (int j = 0; j < 4; j++)
-                    {
-                        br.ReadDouble();
-                    }
+                    br.ReadDouble();
+                    br.ReadDouble();
+                    edge.Info.NormalZ = br.ReadDouble();
+                    br.ReadDouble();
                 }
                 Edges.Add(edge);
             }
@@ -74,5 +74,6 @@ namespace TeklaApiDLL
         public EdgeType EdgeType { get; set; }
         public double CPX { get; set; }
         public double CPY { get; set; }
+        public double NormalZ { get; set; }
     }
 }

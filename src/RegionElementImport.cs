@@ -276,8 +276,18 @@ namespace TeklaApiDLL
 								Point arcV1 = arc1 - arcC;
 								Point arcV2 = arc2 - arcC;
 								// For start (1,0), end (0,1), centre (0,0) and R 1, the bisector
-								// (1,1) normalised gives the mid-point (0.707,0.707).
-								Point arcV = (Point)(new Vector(arcV1 + arcV2).GetNormal() * R) + arcC;
+								// (1,1) normalised gives the mid-point (0.707,0.707). A half circle
+								// has no bisector; its mid-point is a quarter turn from the start
+								// about the edge's normal.
+								Vector bisector = new Vector(arcV1 + arcV2);
+								if (bisector.GetLength() < 1e-5)
+								{
+									Point normal = new Point(0, 0, edge.Info.NormalZ);
+									if (!IsZero)
+										normal = Utils.LocToGlob(normal, trMatrix);
+									bisector = new Vector(normal).Cross(new Vector(arcV1));
+								}
+								Point arcV = (Point)(bisector.GetNormal() * R) + arcC;
 
 								Arc mArc = new Arc(Utils.ConvertMPointToMmPoint(arc1), Utils.ConvertMPointToMmPoint(arc2), Utils.ConvertMPointToMmPoint(arcV));
 								curves.Add(mArc);

@@ -198,6 +198,14 @@ namespace TeklaApiDLL.Tests
             Assert.Equal("PANEL 11 3000*200 C30/37 (0.000, 10000.000, 3000.000)-(6000.000, 10000.000, 3000.000)", Line(SavedObjects().OfType<Beam>().Single()));
         }
 
+        /// <summary>A plate whose edge is a half circle is imported with its outline.</summary>
+        [Fact]
+        public void PlateWithAHalfCircleEdgeIsImported()
+        {
+            RunImport(7, new[] { Importable.SlabsAndPlates }, write: path => ImportFile.Write(path, plateArcTop: 7));
+            Assert.Equal(4, SavedObjects().OfType<ContourPlate>().Single().Contour.ContourPoints.Count);
+        }
+
         /// <summary>Members whose end section differs get a tapered section: an IFB keeps its
         /// second flange width, and a rectangle of fractional size gets its parametric string with
         /// decimal points on a system that writes decimal commas.</summary>
