@@ -147,8 +147,7 @@ namespace TeklaApiDLL.Tests
         {
             var doc = XDocument.Load(modelPath);
             doc.Descendants("Beam").Single(x => (string)x.Attribute("id") == "4").SetAttributeValue("type", "STRIP_FOOTING");
-            var edge = XElement.Parse("<Beam id=\"6\" type=\"BEAM\" start=\"0 4000 3000\" end=\"6000 4000 3000\" name=\"BEAM\" class=\"3\" profile=\"IPE300\" material=\"S355JR\" />");
-            doc.Root.Element("Objects").Add(edge);
+            doc.Root.Element("Objects").Add(XElement.Parse("<Beam id=\"6\" type=\"BEAM\" start=\"0 4000 3000\" end=\"6000 4000 3000\" name=\"BEAM\" class=\"3\" profile=\"IPE300\" material=\"S355JR\" />"));
             doc.Root.Element("AnalysisModel").Add(new XElement("Part", new XAttribute("id", 205), new XAttribute("partId", 6)));
             doc.Save(modelPath);
             Model.Open(modelPath);
