@@ -4,14 +4,11 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Windows.Forms;
-using System.Windows.Forms.Design;
 using Tekla.Structures;
 using Tekla.Structures.Analysis;
 using Tekla.Structures.Filtering;
 using Tekla.Structures.Filtering.Categories;
 using Tekla.Structures.Model;
-using Tekla.Structures.Model.UI;
 
 namespace TeklaApiDLL
 {

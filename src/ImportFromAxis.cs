@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.ComponentModel;
-using System.ComponentModel.Design.Serialization;
-using System.Windows;
-using System.Windows.Forms;
-using System.Xml.Serialization;
 
 using T3D = Tekla.Structures.Geometry3d;
 using TSC = Tekla.Structures.Catalogs;
@@ -15,7 +11,6 @@ using TSMU = Tekla.Structures.Model.UI;
 using TSF = Tekla.Structures.Filtering;
 using TSFC = Tekla.Structures.Filtering.Categories;
 using TSA = Tekla.Structures.Analysis;
-using System.Drawing;
 
 namespace TeklaApiDLL
 {

@@ -2,10 +2,8 @@ using System.IO;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
 using Tekla.Structures.Catalogs;
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tekla.Structures.Model.UI;
 using Point = Tekla.Structures.Geometry3d.Point;
 using Vector = Tekla.Structures.Geometry3d.Vector;
 

@@ -1,9 +1,7 @@
 using Tekla.Structures.Analysis;
-using Tekla.Structures.Model;
 using Point = Tekla.Structures.Geometry3d.Point;
 
 using System.IO;
-using Tekla.Structures.Model.UI;
 
 namespace TeklaApiDLL
 {

@@ -1,10 +1,8 @@
 namespace TeklaApiDLL
 {
-	using System;
 	using System.Collections.Generic;
 	using System.Linq;
 	using Tekla.Structures.Analysis;
-	using Tekla.Structures.Geometry3d;
 
 	/// <summary>
 	/// Location is the first corner point; the full outline goes out as curves and reference

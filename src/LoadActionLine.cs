@@ -3,7 +3,6 @@ namespace TeklaApiDLL
 	using System.Collections.Generic;
 	using System.Linq;
 	using Tekla.Structures.Analysis;
-	using Tekla.Structures.Geometry3d;
 
 	internal class LoadActionLine : LoadAction
 	{

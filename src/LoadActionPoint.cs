@@ -1,7 +1,6 @@
 namespace TeklaApiDLL
 {
 	using Tekla.Structures.Analysis;
-	using Tekla.Structures.Geometry3d;
 
 	internal class LoadActionPoint : LoadAction
 	{

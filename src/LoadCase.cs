@@ -1,13 +1,8 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace TeklaApiDLL
 {
-	using System;
 	using System.Collections.Generic;
 	using Tekla.Structures.Analysis;
-	using Tekla.Structures.Geometry3d;
 
 	internal class LoadCase : LoadData
 	{

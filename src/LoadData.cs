@@ -1,6 +1,5 @@
 using System.IO;
 using Tekla.Structures.Analysis;
-using Tekla.Structures.Model;
 
 namespace TeklaApiDLL
 {

@@ -1,15 +1,9 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Tekla.Structures.Model;
 
-using TSD = Tekla.Structures.Dialog;
 using TSC = Tekla.Structures.Catalogs;
 using TSA = Tekla.Structures.Analysis;
-using static System.Net.Mime.MediaTypeNames;
-using static System.Windows.Forms.VisualStyles.VisualStyleElement;
-using System.Windows.Forms;
 
 namespace TeklaApiDLL
 {

@@ -1,7 +1,4 @@
 using Tekla.Structures.Catalogs;
-using Tekla.Structures.Model;
-using Tekla.Structures.Model.UI;
-using Point = Tekla.Structures.Geometry3d.Point;
 
 namespace TeklaApiDLL
 {

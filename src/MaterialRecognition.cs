@@ -1,6 +1,5 @@
 using System.IO;
 using Tekla.Structures.Geometry3d;
-using TSD = Tekla.Structures.Dialog;
 
 namespace TeklaApiDLL
 {

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Tekla.Structures.Catalogs;
-using Tekla.Structures.Dialog;
 
 namespace TeklaApiDLL
 {

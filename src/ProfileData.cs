@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Tekla.Structures.Catalogs;
 using Tekla.Structures.Geometry3d;
-using Tekla.Structures.Model;
 
 namespace TeklaApiDLL
 {

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Tekla.Structures.Catalogs;
 
 namespace TeklaApiDLL

@@ -1,6 +1,4 @@
 using Tekla.Structures.Catalogs;
-using Tekla.Structures.Dialog.UIControls;
-using Tekla.Structures.Geometry3d;
 
 namespace TeklaApiDLL
 {

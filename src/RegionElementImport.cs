@@ -4,11 +4,9 @@ using System.IO;
 using System.Linq;
 using Tekla.Structures.Geometry3d;
 using Tekla.Structures.Model;
-using Tekla.Structures.Model.Operations;
 using ContourPoint = Tekla.Structures.Model.ContourPoint;
 using Point = Tekla.Structures.Geometry3d.Point;
 using Vector = Tekla.Structures.Geometry3d.Vector;
-using Tekla.Structures.Model.UI;
 
 namespace TeklaApiDLL
 {

@@ -4,11 +4,8 @@ using Tekla.Structures.Model;
 using Tekla.Structures.Geometry3d;
 using System.Linq;
 using ContourPoint = Tekla.Structures.Model.ContourPoint;
-using Reinforcement = Tekla.Structures.Model.Reinforcement;
 using System;
-using Tekla.Structures.Model.UI;
 using Point = Tekla.Structures.Geometry3d.Point;
-using Matrix = Tekla.Structures.Geometry3d.Matrix;
 
 namespace TeklaApiDLL
 {

@@ -1,5 +1,4 @@
 using System.IO;
-using Tekla.Structures.Analysis;
 
 namespace TeklaApiDLL
 {

@@ -7,8 +7,6 @@ using System.IO;
 using Tekla.Structures.Analysis;
 using Tekla.Structures.Model;
 using System.Text.RegularExpressions;
-using System.Linq.Expressions;
-using System.Drawing.Printing;
 
 namespace TeklaApiDLL
 {

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Tekla.Structures;
 using Tekla.Structures.Model;
-using Tekla.Structures.Model.UI;
-using Tekla.Structures.Plugins;
-using System.Xml.Serialization;
 using System.Collections;
 
 namespace TeklaApiDLL
