@@ -111,14 +111,14 @@ namespace TeklaApiDLL
             {
                 TSM.Part part = modelSelector.Current as TSM.Part;
                 string guid = "";
-                if (part.GetUserProperty("AXISVM_GUID", ref guid))
+                if (part.GetUserProperty(Constants.WorkflowGuidName, ref guid))
                 {
                     if (!modelGuids.Add(guid))
                     {
-                        part.SetUserProperty("AXISVM_GUID", System.Guid.NewGuid().ToString());
+                        part.SetUserProperty(Constants.WorkflowGuidName, System.Guid.NewGuid().ToString());
                         // ORIGINAL_GUID is rewritten together with AXISVM_GUID, so the pair always
                         // describes the part it is stored on.
-                        part.SetUserProperty("ORIGINAL_GUID", part.Identifier.GUID.ToString());
+                        part.SetUserProperty(Constants.OriginalGuidName, part.Identifier.GUID.ToString());
                         part.Modify();
                     }
                 }
@@ -1425,7 +1425,7 @@ namespace TeklaApiDLL
                 var analPart = anSelector.Current as TSA.AnalysisPart;
                 var modelPart = model.SelectModelObject(analPart.PartID) as TSM.Part;
                 string guid = "";
-                if (modelPart.GetUserProperty("AXISVM_GUID", ref guid))
+                if (modelPart.GetUserProperty(Constants.WorkflowGuidName, ref guid))
                 {
                     if (!collectedWorkflowGuids.ContainsKey(guid))
                     {
@@ -1770,8 +1770,8 @@ namespace TeklaApiDLL
                 {
                     var beam = model.SelectModelObject(item.InsertedId) as TSM.Part;
 
-                    beam.SetUserProperty("AXISVM_GUID", item.WorkflowGuid);
-                    beam.SetUserProperty("ORIGINAL_GUID", beam.Identifier.GUID.ToString());
+                    beam.SetUserProperty(Constants.WorkflowGuidName, item.WorkflowGuid);
+                    beam.SetUserProperty(Constants.OriginalGuidName, beam.Identifier.GUID.ToString());
                     beam.Modify();
                     NewProgress(1);
                 }
@@ -1782,8 +1782,8 @@ namespace TeklaApiDLL
                 {
                     var part = model.SelectModelObject(item.InsertedId) as TSM.Part;
 
-                    part.SetUserProperty("AXISVM_GUID", item.WorkflowGuid);
-                    part.SetUserProperty("ORIGINAL_GUID", part.Identifier.GUID.ToString());
+                    part.SetUserProperty(Constants.WorkflowGuidName, item.WorkflowGuid);
+                    part.SetUserProperty(Constants.OriginalGuidName, part.Identifier.GUID.ToString());
                     part.Modify();
                     NewProgress(1);
                 }
