@@ -2266,7 +2266,7 @@ namespace TeklaApiDLL
         {
             GenerateMaterialFile();
             // Imports the material file written to the AxisVM folder just before.
-            var catHandler = new TSC.CatalogHandler().ImportMaterialItems("AxisVM");
+            var catHandler = new TSC.CatalogHandler().ImportMaterialItems(Constants.FilesDir);
         }
 
         private void InsertProfiles()
@@ -2277,13 +2277,13 @@ namespace TeklaApiDLL
             var catHandler = new Tekla.Structures.CatalogInternal.ConflictHandler();
 
             //Azért csináltam kézzel ezt, hogy az összerendelt profilok csatolva legyenek
-            catHandler.dotInitializeImportProfilesFromFolder("AxisVM");
+            catHandler.dotInitializeImportProfilesFromFolder(Constants.FilesDir);
             catHandler.dotFinalizeImportProfilesFromFolder();
         }
 
         private void GenerateProfileFile()
         {
-            using (StreamWriter sw = new StreamWriter("AxisVM\\ProfilesFromAxisVM.lis", false, System.Text.Encoding.GetEncoding(1252)))
+            using (StreamWriter sw = new StreamWriter(Constants.FilesDir + "\\" + Constants.ProfileFileName, false, System.Text.Encoding.GetEncoding(1252)))
             {
                 sw.WriteLine("PROFILE DATABASE EXPORT VERSION = 3");
                 // The loop starts at 1 to skip the placeholder profile. Only profiles not already
@@ -2302,7 +2302,7 @@ namespace TeklaApiDLL
 
         private void GenerateMaterialFile()
         {
-            using (StreamWriter sw = new StreamWriter("AxisVM\\MaterialsFromAxisVM.lis", false, System.Text.Encoding.GetEncoding(1252)))
+            using (StreamWriter sw = new StreamWriter(Constants.FilesDir + "\\" + Constants.MaterialFileName, false, System.Text.Encoding.GetEncoding(1252)))
             {
                 sw.WriteLine("MATERIAL DATABASE EXPORT VERSION = 1");
                 for (int i = 1; i < materials.Count; i++)
@@ -2336,9 +2336,9 @@ namespace TeklaApiDLL
         {
             // The folder is relative to the current working directory, which is also where both
             // .lis files are written.
-            if (!Directory.Exists("AxisVM"))
+            if (!Directory.Exists(Constants.FilesDir))
             {
-                Directory.CreateDirectory("AxisVM");
+                Directory.CreateDirectory(Constants.FilesDir);
             }
         }
 
