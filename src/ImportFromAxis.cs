@@ -2374,7 +2374,7 @@ namespace TeklaApiDLL
                 fileVersion = br.ReadInt32();
                 // Versions above 7 are rejected. Lower versions are read with the optional
                 // sections gated by fileVersion.
-                if (fileVersion > 7)
+                if (fileVersion > Constants.FileVersionATE)
                 {
                     return ImportedFileStatus.LaterFileVersion;
                 }
