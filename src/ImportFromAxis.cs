@@ -2528,7 +2528,7 @@ namespace TeklaApiDLL
                 regionElement.ReadData(br, fileVersion);
                 if (importables.Contains(regionElement.ImportableType))
                 {
-                    regionElement.WorkflowGuid = workflowData.First(x => (int)x.elemType == (int)WorkflowElementType.Domain && x.indexes.Contains((uint)i)).GUID;
+                    regionElement.WorkflowGuid = workflowData.First(x => x.elemType == WorkflowElementType.Domain && x.indexes.Contains((uint)i)).GUID;
                     regionElements.Add(regionElement);
                 }
             }
