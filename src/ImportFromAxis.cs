@@ -2266,7 +2266,7 @@ namespace TeklaApiDLL
         {
             GenerateMaterialFile();
             // Imports the material file written to the AxisVM folder just before.
-            var catHandler = new TSC.CatalogHandler().ImportMaterialItems(Constants.FilesDir);
+            new TSC.CatalogHandler().ImportMaterialItems(Constants.FilesDir);
         }
 
         private void InsertProfiles()
