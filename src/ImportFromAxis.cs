@@ -2435,13 +2435,13 @@ namespace TeklaApiDLL
 
         private void ReadVertices(BinaryReader br)
         {
-            int v0 = br.ReadInt32();
+            int vertexCount = br.ReadInt32();
 
             // Slot 0 is a placeholder so that file indexes, which start at 1, can be used directly
             // as list positions.
             vertices.Add(new T3D.Point(0, 0, 0));
 
-            for (int i = 1; i < v0 + 1; i++)
+            for (int i = 1; i < vertexCount + 1; i++)
             {
                 vertices.Add(Utils.ReadPoint(br));
             }
@@ -2449,12 +2449,12 @@ namespace TeklaApiDLL
 
         private void ReadLines(BinaryReader br)
         {
-            int v0 = br.ReadInt32();
+            int lineCount = br.ReadInt32();
 
             // Lines also start at index 1, with a dummy vertical segment in slot 0.
             lines.Add(new T3D.LineSegment(new T3D.Point(0, 0, 0), new T3D.Point(0, 0, 1)));
 
-            for (int i = 1; i < v0 + 1; i++)
+            for (int i = 1; i < lineCount + 1; i++)
             {
                 lines.Add(Utils.ReadCurve(br, vertices));
             }
@@ -2476,10 +2476,10 @@ namespace TeklaApiDLL
 
         private void ReadSections(BinaryReader br)
         {
-            int v0 = br.ReadInt32();
+            int sectionCount = br.ReadInt32();
 
             profiles.Add(new ProfileImport());
-            for (int i = 1; i < v0 + 1; i++)
+            for (int i = 1; i < sectionCount + 1; i++)
             {
                 var prof = new ProfileImport();
                 prof.ReadData(br);
@@ -2489,10 +2489,10 @@ namespace TeklaApiDLL
 
         private void ReadMaterials(BinaryReader br)
         {
-            int v0 = br.ReadInt32();
+            int materialCount = br.ReadInt32();
 
             materials.Add(new MaterialImport(materialRecognitionData));
-            for (int i = 1; i < v0 + 1; i++)
+            for (int i = 1; i < materialCount + 1; i++)
             {
                 var mat = new MaterialImport(materialRecognitionData);
                 mat.ReadData(br, i);
@@ -2502,9 +2502,9 @@ namespace TeklaApiDLL
 
         private void ReadStructuralElements(BinaryReader br)
         {
-            int v0 = br.ReadInt32();
+            int elementCount = br.ReadInt32();
 
-            for (int i = 0; i < v0; i++)
+            for (int i = 0; i < elementCount; i++)
             {
                 var rectPillar = new LinearElementImport(this.editingTolerance);
                 rectPillar.ReadData(br, vertices, profiles, fileVersion);
@@ -2520,9 +2520,9 @@ namespace TeklaApiDLL
 
         private void ReadRegions(BinaryReader br)
         {
-            int v0 = br.ReadInt32();
+            int regionCount = br.ReadInt32();
 
-            for (int i = 0; i < v0; i++)
+            for (int i = 0; i < regionCount; i++)
             {
                 var regionElement = new RegionElementImport(this.editingTolerance);
                 regionElement.ReadData(br, fileVersion);
@@ -2536,8 +2536,8 @@ namespace TeklaApiDLL
 
         private void ReadSupports(BinaryReader br)
         {
-            var sup0 = br.ReadInt32();
-            for (int i = 0; i < sup0; i++)
+            var supportCount = br.ReadInt32();
+            for (int i = 0; i < supportCount; i++)
             {
                 var supp = new SupportElementImport();
                 supp.ReadData(br, fileVersion);
@@ -2565,15 +2565,15 @@ namespace TeklaApiDLL
 
         private void ReadReinforcement(BinaryReader br)
         {
-            int v0 = br.ReadInt32();
+            int reinforcementCount = br.ReadInt32();
 
-            if (v0 != 0)
+            if (reinforcementCount != 0)
             {
                 // This value is read only to advance the stream. It is present only when the count
                 // is non-zero.
                 var globalStuff = br.ReadInt64();
             }
-            for (int i = 0; i < v0; i++)
+            for (int i = 0; i < reinforcementCount; i++)
             {
                 var reinforcementFull = new ReinforcementImportFull();
                 // Data is always read, even when reinforcement is not imported, so the following
