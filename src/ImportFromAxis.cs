@@ -2402,23 +2402,23 @@ namespace TeklaApiDLL
             uint guidCount = br.ReadUInt32();
             for (int i = 0; i < guidCount; i++)
             {
-                String str = Utils.ReadStr(br);
-                WorkflowElementType op;
+                String guid = Utils.ReadStr(br);
+                WorkflowElementType elementType;
                 if (fileVersion >= 6)
                 {
-                    op = (WorkflowElementType)br.ReadByte();
+                    elementType = (WorkflowElementType)br.ReadByte();
                 }
                 else
                 {
                     // Before version 6 the element type was stored as a bool: true for Member,
                     // false for Region.
-                    op = br.ReadBoolean() ? WorkflowElementType.Member : WorkflowElementType.Domain;
+                    elementType = br.ReadBoolean() ? WorkflowElementType.Member : WorkflowElementType.Domain;
                 }
 
                 WorkflowRec rec = new WorkflowRec()
                 {
-                    GUID = str,
-                    elemType = op,
+                    GUID = guid,
+                    elemType = elementType,
                     indexes = new System.Collections.Generic.List<uint>()
                 };
 
@@ -2467,10 +2467,10 @@ namespace TeklaApiDLL
             levels.Add(new TeklaApiDLL.Level { Elevation = 0, Name = "", UniqueId = "0", Id = 0 });
             for (int i = 1; i < levelCount + 1; i++)
             {
-                String str = Utils.ReadStr(br);
-                double num = br.ReadDouble();
+                String name = Utils.ReadStr(br);
+                double elevation = br.ReadDouble();
                 var id = br.ReadInt32();
-                levels.Add(new TeklaApiDLL.Level { Elevation = num, Name = str, UniqueId = id.ToString(), Id = id});
+                levels.Add(new TeklaApiDLL.Level { Elevation = elevation, Name = name, UniqueId = id.ToString(), Id = id});
             }
         }
 
