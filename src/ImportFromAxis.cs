@@ -2506,14 +2506,14 @@ namespace TeklaApiDLL
 
             for (int i = 0; i < elementCount; i++)
             {
-                var rectPillar = new LinearElementImport(this.editingTolerance);
-                rectPillar.ReadData(br, vertices, profiles, fileVersion);
-                if (importables.Contains(rectPillar.ImportableType))
+                var linearElement = new LinearElementImport(this.editingTolerance);
+                linearElement.ReadData(br, vertices, profiles, fileVersion);
+                if (importables.Contains(linearElement.ImportableType))
                 {
                     // First throws when no Member record lists this index, so every imported
                     // member must appear in the workflow GUID table.
-                    rectPillar.WorkflowGuid = workflowData.First(x => x.elemType == WorkflowElementType.Member && x.indexes.Contains((uint)i)).GUID;
-                    linearElements.Add(rectPillar);
+                    linearElement.WorkflowGuid = workflowData.First(x => x.elemType == WorkflowElementType.Member && x.indexes.Contains((uint)i)).GUID;
+                    linearElements.Add(linearElement);
                 }
             }
         }
