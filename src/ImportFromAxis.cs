@@ -874,28 +874,28 @@ namespace TeklaApiDLL
 
         private static void ChangeWallGeometry(ModelPart element)
         {
-            var slab = element.Part as TSM.Beam;
+            var wall = element.Part as TSM.Beam;
             var newElement = element.RelatedElements[0] as RegionElementImport;
-            DeleteCuts(slab);
+            DeleteCuts(wall);
 
-            slab.StartPoint = newElement.WallAxis.StartPoint;
-            slab.EndPoint = newElement.WallAxis.EndPoint;
+            wall.StartPoint = newElement.WallAxis.StartPoint;
+            wall.EndPoint = newElement.WallAxis.EndPoint;
             // The wall profile string has the form "height*thickness". Only the height is replaced
             // here and the thickness after '*' is kept.
-            slab.Profile.ProfileString = Utils.FormatRegionProfileString(newElement.Height.ToString() + "*" + slab.Profile.ProfileString.Split('*')[1]);
+            wall.Profile.ProfileString = Utils.FormatRegionProfileString(newElement.Height.ToString() + "*" + wall.Profile.ProfileString.Split('*')[1]);
 
             // The position is reset, because the new axis from the file is the wall centre line.
-            slab.Position.Depth = TSM.Position.DepthEnum.FRONT;
-            slab.Position.DepthOffset = 0;
-            slab.Position.Plane = TSM.Position.PlaneEnum.MIDDLE;
-            slab.Position.PlaneOffset = 0;
-            slab.Position.Rotation = TSM.Position.RotationEnum.TOP;
-            slab.Position.RotationOffset = 0;
+            wall.Position.Depth = TSM.Position.DepthEnum.FRONT;
+            wall.Position.DepthOffset = 0;
+            wall.Position.Plane = TSM.Position.PlaneEnum.MIDDLE;
+            wall.Position.PlaneOffset = 0;
+            wall.Position.Rotation = TSM.Position.RotationEnum.TOP;
+            wall.Position.RotationOffset = 0;
 
-            slab.Modify();
+            wall.Modify();
             // Cuts are deleted first and rebuilt from the file's hole contours after Modify, so
             // they follow the new geometry.
-            InsertCuts(GetHoleContours(newElement, slab), slab);
+            InsertCuts(GetHoleContours(newElement, wall), wall);
         }
 
         private static void ChangeWallThickness(ModelPart element)
