@@ -903,15 +903,15 @@ namespace TeklaApiDLL
             var wall = element.Part as TSM.Beam;
             var newElement = element.RelatedElements[0] as RegionElementImport;
             var prevThickness = element.AnalysisParts[0].AnalysisArea.Thickness;
-            var h = newElement.Thickness;
+            var newThickness = newElement.Thickness;
             // Keeps the height (text before '*') and replaces the thickness.
-            wall.Profile.ProfileString = Utils.FormatRegionProfileString(wall.Profile.ProfileString.Split('*')[0] + "*" + h.ToString());
+            wall.Profile.ProfileString = Utils.FormatRegionProfileString(wall.Profile.ProfileString.Split('*')[0] + "*" + newThickness.ToString());
 
             if (wall.Position.Plane != TSM.Position.PlaneEnum.MIDDLE)
             {
                 // A wall that is not centred is shifted by half the change in thickness to keep
                 // its reference face. For example, going from 300 to 200 adds 50 to PlaneOffset.
-                var offset = (prevThickness - h)/2;
+                var offset = (prevThickness - newThickness)/2;
                 wall.Position.PlaneOffset += offset;
             }
 
@@ -923,7 +923,7 @@ namespace TeklaApiDLL
                 if (op is TSM.ContourPlate)
                 {
                     // The hole plates take the new thickness too, so they still cut through.
-                    ChangeThicknessOfContourPlate(op as TSM.ContourPlate, h, prevThickness);
+                    ChangeThicknessOfContourPlate(op as TSM.ContourPlate, newThickness, prevThickness);
                     (op as TSM.ContourPlate).Modify();
                 }
             }
@@ -975,14 +975,14 @@ namespace TeklaApiDLL
             var slab = element.Part as TSM.ContourPlate;
             var newElement = element.RelatedElements[0] as RegionElementImport;
             var prevThickness = element.AnalysisParts[0].AnalysisArea.Thickness;
-            var h = newElement.Thickness;
-            slab.Profile.ProfileString = Utils.FormatRegionProfileString("PL" + h.ToString());
+            var newThickness = newElement.Thickness;
+            slab.Profile.ProfileString = Utils.FormatRegionProfileString("PL" + newThickness.ToString());
 
             if (slab.Position.Depth != TSM.Position.DepthEnum.MIDDLE)
             {
                 // Shifts the plate by half the change in thickness when it is not centred. For
                 // example, going from 250 to 200 adds 25.
-                var offset = (prevThickness - h)/2;
+                var offset = (prevThickness - newThickness)/2;
                 slab.Position.DepthOffset += offset;
             }
 
@@ -992,7 +992,7 @@ namespace TeklaApiDLL
                 TSM.Part op = (booleans.Current as TSM.BooleanPart).OperativePart;
                 if (op is TSM.ContourPlate)
                 {
-                    ChangeThicknessOfContourPlate(op as TSM.ContourPlate, h, prevThickness);
+                    ChangeThicknessOfContourPlate(op as TSM.ContourPlate, newThickness, prevThickness);
                     (op as TSM.ContourPlate).Modify();
                 }
             }
