@@ -947,9 +947,9 @@ namespace TeklaApiDLL
 
         private void ChangeMaterial(ModelPart element)
         {
-            var beam = element.Part;
-            beam.Material.MaterialString = element.RelatedElements[0].GetMaterialString(materials);
-            beam.Modify();
+            var part = element.Part;
+            part.Material.MaterialString = element.RelatedElements[0].GetMaterialString(materials);
+            part.Modify();
         }
 
         private void ChangeLinearElementProfile(ModelPart element)
