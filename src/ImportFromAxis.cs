@@ -718,10 +718,10 @@ namespace TeklaApiDLL
                             (modelPart.Part is TSM.Beam && !radius.CloseEnough(0)) ||
                             modelPart.RelatedElements.Count > 1)
                         {
-                            var rejectableParts = modelPart.ChangeTypes.FindAll(x => handleWorkflow.modified[modelPart.ImportableType][x] == HandleModified.Reject);
+                            var rejectedChanges = modelPart.ChangeTypes.FindAll(x => handleWorkflow.modified[modelPart.ImportableType][x] == HandleModified.Reject);
                             foreach (var part in modelPart.RelatedElements)
                             {
-                                part.Insert(materials, profiles, modelPart.Part, rejectableParts);
+                                part.Insert(materials, profiles, modelPart.Part, rejectedChanges);
                             }
                             modelPart.Part.Delete();
                         }
