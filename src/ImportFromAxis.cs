@@ -356,8 +356,8 @@ namespace TeklaApiDLL
                 if (nyiltProfilok.Contains(profiles[item.ProfileIndex].ProfileType))
                 {
                     nyiltElemekIndexei.Add(actualElemIndex);
-                    var profIndex = profiles[item.ProfileIndex].partProfileIndexes.Count;
-                    for (int i = 0; i < profIndex; i++)
+                    var partProfileCount = profiles[item.ProfileIndex].partProfileIndexes.Count;
+                    for (int i = 0; i < partProfileCount; i++)
                     {
                         var el = item.Copy<LinearElementImport>();
                         el.ProfileIndex = profiles[item.ProfileIndex].partProfileIndexes[i];
