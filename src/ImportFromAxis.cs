@@ -2163,12 +2163,12 @@ namespace TeklaApiDLL
                             // tapered group interpolates between matching ends.
                             if (!xDirectionReference.CloseEnough(xDirTapered))
                             {
-                                var neWList = new List<TSM.ContourPoint>();
+                                var reversedPoints = new List<TSM.ContourPoint>();
                                 for (int j = taperedRebars[i].Count - 1; j >= 0; j--)
                                 {
-                                    neWList.Add(taperedRebars[i][j]);
+                                    reversedPoints.Add(taperedRebars[i][j]);
                                 }
-                                taperedRebars[i] = neWList;
+                                taperedRebars[i] = reversedPoints;
                             }
                         }
 
