@@ -1701,17 +1701,17 @@ namespace TeklaApiDLL
 
         private bool CompareSectionRotation(LinearElementImport newElem, AnalPart oldElem)
         {
-            var newProfile = ProfileData.GetRevitSectionOfProfile(Utils.GetProfile(newElem.GetProfileString(profiles)));
+            var newSectionShape = ProfileData.GetRevitSectionOfProfile(Utils.GetProfile(newElem.GetProfileString(profiles)));
             T3D.CoordinateSystem oldCoordSys;
             // For these shapes the old axis is built from end to start, so that its orientation
             // matches the file's convention for them.
-            if (newProfile == StructuralSectionShape.LAngle || newProfile == StructuralSectionShape.ZProfile || newProfile == StructuralSectionShape.ZProfileWithLips)
+            if (newSectionShape == StructuralSectionShape.LAngle || newSectionShape == StructuralSectionShape.ZProfile || newSectionShape == StructuralSectionShape.ZProfileWithLips)
             {
-                oldCoordSys = Utils.CoordSysFromTeklaToAxis(oldElem.AnalysisBar.Positions.Last().Node.Position, oldElem.AnalysisBar.Positions.First().Node.Position, oldElem.UpDirection.GetNormal(), newProfile);
+                oldCoordSys = Utils.CoordSysFromTeklaToAxis(oldElem.AnalysisBar.Positions.Last().Node.Position, oldElem.AnalysisBar.Positions.First().Node.Position, oldElem.UpDirection.GetNormal(), newSectionShape);
             }
             else
             {
-                oldCoordSys = Utils.CoordSysFromTeklaToAxis(oldElem.AnalysisBar.Positions.First().Node.Position, oldElem.AnalysisBar.Positions.Last().Node.Position, oldElem.UpDirection.GetNormal(), newProfile);
+                oldCoordSys = Utils.CoordSysFromTeklaToAxis(oldElem.AnalysisBar.Positions.First().Node.Position, oldElem.AnalysisBar.Positions.Last().Node.Position, oldElem.UpDirection.GetNormal(), newSectionShape);
             }
             var newMatrix = newElem.TrMatrix;
             // The first two rows of TrMatrix are taken as the local x and y axes of the file
