@@ -2081,7 +2081,7 @@ namespace TeklaApiDLL
                         var perpLine = new T3D.Line();
                         try
                         {
-                            var plane = PlaneOfLongtitudalRebars(usefulReinforcements[pair.Value[maxDist.Maxi]].RebarPositions.First(), usefulReinforcements[pair.Value[maxDist.Maxj]].RebarPositions.First());
+                            var plane = PlaneOfLongitudinalRebars(usefulReinforcements[pair.Value[maxDist.Maxi]].RebarPositions.First(), usefulReinforcements[pair.Value[maxDist.Maxj]].RebarPositions.First());
                             perpLine = PerpendicularLineToLineInPlane(longLine, plane);
                         }
                         catch (Exception)
@@ -2234,7 +2234,7 @@ namespace TeklaApiDLL
             }
         }
 
-        private static T3D.GeometricPlane PlaneOfLongtitudalRebars(List<TSM.ContourPoint> rebar1, List<TSM.ContourPoint> rebar2)
+        private static T3D.GeometricPlane PlaneOfLongitudinalRebars(List<TSM.ContourPoint> rebar1, List<TSM.ContourPoint> rebar2)
         {
             // The plane passes through both ends of the first bar and the start of the second.
             // Points lying on one line cannot form it and throw.
