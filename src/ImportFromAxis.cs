@@ -2258,8 +2258,8 @@ namespace TeklaApiDLL
         {
             // The result lies in the plane and is perpendicular to the given line, so it crosses
             // parallel bars in that plane.
-            var longtitudalOfPlane = line.Direction.Cross(plane.Normal).GetNormal();
-            return new T3D.Line(plane.Origin, longtitudalOfPlane);
+            var directionInPlane = line.Direction.Cross(plane.Normal).GetNormal();
+            return new T3D.Line(plane.Origin, directionInPlane);
         }
 
         private void InsertMaterials()
