@@ -2111,11 +2111,11 @@ namespace TeklaApiDLL
                         var a2 = usefulReinforcements[sortedIndexes[i]].RebarPositions[0].Last();
                         var b1 = usefulReinforcements[sortedIndexes[i + 1]].RebarPositions[0].First();
                         var b2 = usefulReinforcements[sortedIndexes[i + 1]].RebarPositions[0].Last();
-                        var biggestDiff = Math.Max(T3D.Distance.PointToPoint(a1, a2), T3D.Distance.PointToPoint(b1, b2));
+                        var longerBarLength = Math.Max(T3D.Distance.PointToPoint(a1, a2), T3D.Distance.PointToPoint(b1, b2));
                         // Neighbouring bars that are farther apart than the longer bar's length do
                         // not form a tapered set, and the group is kept as separate bars.
-                        if (T3D.Distance.PointToPoint(a1, b1) >= biggestDiff && T3D.Distance.PointToPoint(a1, b2) >= biggestDiff ||
-                        T3D.Distance.PointToPoint(a2, b1) >= biggestDiff && T3D.Distance.PointToPoint(a2, b2) >= biggestDiff)
+                        if (T3D.Distance.PointToPoint(a1, b1) >= longerBarLength && T3D.Distance.PointToPoint(a1, b2) >= longerBarLength ||
+                        T3D.Distance.PointToPoint(a2, b1) >= longerBarLength && T3D.Distance.PointToPoint(a2, b2) >= longerBarLength)
                         {
                             notAPlane = true;
                             break;
