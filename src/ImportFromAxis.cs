@@ -2011,7 +2011,7 @@ namespace TeklaApiDLL
                     }
                 }
 
-                var pairList = new List<ReinforcementGroupData>();
+                var singleBarGroups = new List<ReinforcementGroupData>();
 
                 foreach (var pair in unsortedList)
                 {
@@ -2019,11 +2019,11 @@ namespace TeklaApiDLL
                     // bars stay as they are.
                     if (pair.Value.Count == 1)
                     {
-                        pairList.Add(pair.Key);
+                        singleBarGroups.Add(pair.Key);
                     }
                 }
 
-                foreach (var pair in pairList)
+                foreach (var pair in singleBarGroups)
                 {
                     unsortedList.Remove(pair);
                 }
