@@ -1493,7 +1493,7 @@ namespace TeklaApiDLL
         /// </summary>
         private bool CompareHoleContours(List<Contour> newContours, List<TSA.AnalysisAreaPolygon> oldContours)
         {
-            bool different = true;
+            bool allMatched = true;
             foreach (var oldContour in oldContours)
             {
                 bool found = false;
@@ -1507,11 +1507,11 @@ namespace TeklaApiDLL
                 }
                 if (!found)
                 {
-                    different = false;
+                    allMatched = false;
                     break;
                 }
             }
-            if (different)
+            if (allMatched)
             {
                 foreach (var contour in newContours)
                 {
@@ -1526,13 +1526,13 @@ namespace TeklaApiDLL
                     }
                     if (!found)
                     {
-                        different = false;
+                        allMatched = false;
                         break;
                     }
                 }
             }
 
-            return !different;
+            return !allMatched;
         }
 
         /// <summary>
