@@ -2419,7 +2419,7 @@ namespace TeklaApiDLL
                 {
                     GUID = guid,
                     elemType = elementType,
-                    indexes = new System.Collections.Generic.List<uint>()
+                    indexes = new List<uint>()
                 };
 
                 uint listCount = br.ReadUInt32();
