@@ -686,12 +686,12 @@ namespace TeklaApiDLL
 
         private void WriteHeader(BinaryWriter bw)
         {
-            bw.Write((int)0);   //beginning of file section
-            bw.Write((int)16);  //number of bytes for guid return function: GUID
-            bw.Write((int)16);  //number of bytes for guid field: GUIDFIELD
-            bw.Write((int)1);   //major version
-            bw.Write((int)1);   //minor version
-            bw.Write((bool)true);   //use model set
+            bw.Write(0);   //beginning of file section
+            bw.Write(16);  //number of bytes for guid return function: GUID
+            bw.Write(16);  //number of bytes for guid field: GUIDFIELD
+            bw.Write(1);   //major version
+            bw.Write(1);   //minor version
+            bw.Write(true);   //use model set
             // The Tekla year is taken as the first four characters of the program version string,
             // parsed as an integer.
             bw.Write(Int32.Parse(TeklaStructuresInfo.GetCurrentProgramVersion().Substring(0, 4)));    //Tekla year version
