@@ -731,7 +731,7 @@ namespace TeklaApiDLL
         private void WritePoints(BinaryWriter bw)
         {
             bw.Write((int)FileSection.Points);
-            bw.Write((int)pointsOfStructuralElements.Count);
+            bw.Write(pointsOfStructuralElements.Count);
             int guid = 1;
             foreach (AnalysisNode analNode in pointsOfStructuralElements.Values)
             {
@@ -745,7 +745,7 @@ namespace TeklaApiDLL
         private void WriteEdgeHinges(BinaryWriter bw)
         {
             bw.Write((int)FileSection.EdgeHinges);
-            bw.Write((int)edgeHinges.Count);
+            bw.Write(edgeHinges.Count);
             foreach (EdgeHingeData edgeHinge in edgeHinges)
             {
                 edgeHinge.WriteData(bw);
@@ -761,7 +761,7 @@ namespace TeklaApiDLL
         private void WriteLinks(BinaryWriter bw, FileStream fs)
         {
             bw.Write((int)FileSection.Links);
-            bw.Write((int)nodeLinks.Count);
+            bw.Write(nodeLinks.Count);
             foreach (LinkData element in nodeLinks)
             {
                 WriteLink(element, bw, fs);
@@ -788,7 +788,7 @@ namespace TeklaApiDLL
             bw.Write((int)FileSection.StructuralModels);
             // The count covers elements and supports together, since both are written as records
             // in this section. Elements come first, then supports.
-            bw.Write((int)(this.structuralElements.Count + this.supports.Count));
+            bw.Write(this.structuralElements.Count + this.supports.Count);
             foreach (ElementData element in this.structuralElements)
             {
                 WriteStructuralModel(element, bw, fs);
@@ -840,7 +840,7 @@ namespace TeklaApiDLL
         private void WriteLoads(BinaryWriter bw, FileStream fs)
         {
             bw.Write((int)FileSection.Loads);
-            bw.Write((int)this.loadCombinations.Count);
+            bw.Write(this.loadCombinations.Count);
             foreach (LoadCombination loadCombination in this.loadCombinations)
             {
                 FlushAndResetStream((MemoryStream)bw.BaseStream, fs);
@@ -852,7 +852,7 @@ namespace TeklaApiDLL
                 FlushAndResetStream((MemoryStream)bw.BaseStream, fs);
             }
 
-            bw.Write((int)this.loadCases.Count);
+            bw.Write(this.loadCases.Count);
             foreach (LoadCase loadCase in this.loadCases.Values)
             {
                 FlushAndResetStream((MemoryStream)bw.BaseStream, fs);
@@ -865,7 +865,7 @@ namespace TeklaApiDLL
             }
 
             // A trailing zero ends the loads section.
-            bw.Write((int)0);
+            bw.Write(0);
         }
     }
 }

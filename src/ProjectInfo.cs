@@ -41,7 +41,7 @@ namespace TeklaApiDLL {
             }
             else {
                 // A zero length marks a missing preview.
-                bw.Write((int)0);
+                bw.Write(0);
             }
         }
     }
