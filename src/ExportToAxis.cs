@@ -547,7 +547,7 @@ namespace TeklaApiDLL
             {
                 foreach (AnalysisDecomposedNodeLoad load in decomposedLoads[(int)AnalysisObject.AnalysisObjectEnum.ANALYSIS_DECOMPOSED_NODE_LOAD])
                 {
-                    this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionPoint(load as AnalysisDecomposedNodeLoad,
+                    this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionPoint(load,
                         this.pointsOfStructuralElements[load.ObjectAttachedToID.ID].Position, this.levelsData, this.targetVersion));
                 }
             }
@@ -588,7 +588,7 @@ namespace TeklaApiDLL
                             points[1] = analBar.Positions.Last().Node.Position;
                         }
 
-                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionLine((load as AnalysisDecomposedMemberLoad),
+                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionLine(load,
                             points, memberIdToAnalysisIdMap, this.levelsData, this.targetVersion));
                     }
                 }
@@ -623,7 +623,7 @@ namespace TeklaApiDLL
                             points[1] = analBar.Positions.Last().Node.Position;
                         }
 
-                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionLine((load as AnalysisDecomposedBarLoad),
+                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionLine(load,
                             points, memberIdToAnalysisIdMap, this.levelsData, this.targetVersion));
                     }
                 }
@@ -636,18 +636,18 @@ namespace TeklaApiDLL
                     // The area load's type name decides its form. A name containing LINE becomes a
                     // line action, one containing POINT becomes a point action at the first
                     // position, and any other becomes an area action.
-                    if ((load as AnalysisDecomposedAreaLoad).AnalysisLoadType.ToString().Contains("LINE"))
+                    if (load.AnalysisLoadType.ToString().Contains("LINE"))
                     {
-                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionLine(load as AnalysisDecomposedAreaLoad,
+                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionLine(load,
                             memberIdToAnalysisIdMap, this.levelsData, this.targetVersion));
                     }
-                    else if ((load as AnalysisDecomposedAreaLoad).AnalysisLoadType.ToString().Contains("POINT"))
+                    else if (load.AnalysisLoadType.ToString().Contains("POINT"))
                     {
-                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionPoint(load, (load as AnalysisDecomposedAreaLoad).Positions[0], this.levelsData, this.targetVersion));
+                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionPoint(load, load.Positions[0], this.levelsData, this.targetVersion));
                     }
                     else
                     {
-                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionArea(load as AnalysisDecomposedAreaLoad, this.levelsData, this.targetVersion));
+                        this.loadCases[load.ModelLoadGroupID.ID].AddAction(new LoadActionArea(load, this.levelsData, this.targetVersion));
                     }
                 }
             }
