@@ -151,11 +151,11 @@ namespace TeklaApiDLL
             {
                 Part part = enumerator.Current as Part;
                 string axVMGuid = "";
-                part.GetUserProperty("AXISVM_GUID", ref axVMGuid);
+                part.GetUserProperty(Constants.WorkflowGuidName, ref axVMGuid);
                 if(!uniqueGuids.Add(axVMGuid))
                 {
-                    part.SetUserProperty("AXISVM_GUID", Guid.NewGuid().ToString());
-                    part.SetUserProperty("ORIGINAL_GUID", part.Identifier.GUID.ToString());
+                    part.SetUserProperty(Constants.WorkflowGuidName, Guid.NewGuid().ToString());
+                    part.SetUserProperty(Constants.OriginalGuidName, part.Identifier.GUID.ToString());
                     part.Modify();
                 }
             }
