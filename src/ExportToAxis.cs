@@ -183,9 +183,9 @@ namespace TeklaApiDLL
             GetLoadCombinations();
             GetLoads();
 
-            IEnumerable<ElementData> hasmaterial;
-            AllItemsHaveMaterials(out hasmaterial);
-            if (!SetMaterials(hasmaterial))
+            IEnumerable<ElementData> elementsWithMaterial;
+            AllItemsHaveMaterials(out elementsWithMaterial);
+            if (!SetMaterials(elementsWithMaterial))
                 return false;
 
             // The file is assembled in a memory buffer and copied to the file after each step, so
@@ -239,10 +239,10 @@ namespace TeklaApiDLL
         /// Keeps the non-brep elements whose material already exists. Null entries drop out through
         /// the null-conditional comparison.
         /// </summary>
-        private void AllItemsHaveMaterials(out IEnumerable<ElementData> hasmaterial)
+        private void AllItemsHaveMaterials(out IEnumerable<ElementData> elementsWithMaterial)
         {
-            IEnumerable<ElementData> beforefilterWithBrep = this.structuralElements.Where(ExportData => ExportData?.IsBrep == false);
-            hasmaterial = beforefilterWithBrep.Where(ExportData => ExportData.MaterialData.MaterialExists);
+            IEnumerable<ElementData> nonBrepElements = this.structuralElements.Where(element => element?.IsBrep == false);
+            elementsWithMaterial = nonBrepElements.Where(element => element.MaterialData.MaterialExists);
         }
 
         /// <summary>
@@ -250,7 +250,7 @@ namespace TeklaApiDLL
         /// name is added to the recognition data once, and only if a material with a name was
         /// assigned; the data is then saved.
         /// </summary>
-        private bool SetMaterials(IEnumerable<ElementData> hasmaterial)
+        private bool SetMaterials(IEnumerable<ElementData> elementsWithMaterial)
         {            
                 MaterialSettings materialSettingsDlg = new MaterialSettings(this.GetAvailableCategories(), this.structuralElements);
                 materialSettingsDlg.FillListView();
