@@ -291,7 +291,7 @@ namespace TeklaApiDLL
         private void GetStructuralElements()
         {
             Dictionary<int, int> attachedToAndElementIDMap = new Dictionary<int, int>();
-            Dictionary<int, int> partIDIdAnFatherObjectIDMap = new Dictionary<int, int>(); 
+            Dictionary<int, int> partIdToAnalysisPartIdMap = new Dictionary<int, int>(); 
 
             AnalysisObjectEnumerator enumerator = this.analModel.AnalysisParts;
             // The 1.1 factor leaves headroom beyond the part loop for the later steps. For 100
@@ -304,8 +304,8 @@ namespace TeklaApiDLL
                 {
                     // Only the first analysis part seen for a model part is recorded, so repeated
                     // PartIDs do not throw.
-                    if(!partIDIdAnFatherObjectIDMap.ContainsKey(part.PartID.ID))
-                        partIDIdAnFatherObjectIDMap.Add(part.PartID.ID, part.ID.ID);
+                    if(!partIdToAnalysisPartIdMap.ContainsKey(part.PartID.ID))
+                        partIdToAnalysisPartIdMap.Add(part.PartID.ID, part.ID.ID);
 
                     if (part.AnalysisBars.Count > 0)
                     {
@@ -346,7 +346,7 @@ namespace TeklaApiDLL
             {
                 if(!attachedToAndElementIDMap.ContainsKey(analysisMember.ID.ID))
                 {
-                    memberIdToAnalysisIdMap.Add(analysisMember.ID.ID, partIDIdAnFatherObjectIDMap[analysisMember.FatherObjectID.ID]);
+                    memberIdToAnalysisIdMap.Add(analysisMember.ID.ID, partIdToAnalysisPartIdMap[analysisMember.FatherObjectID.ID]);
                 }
             }
         }
