@@ -732,14 +732,14 @@ namespace TeklaApiDLL
         {
             bw.Write((int)FileSection.Points);
             bw.Write(pointsOfStructuralElements.Count);
-            int guid = 1;
+            int nodeId = 1;
             foreach (AnalysisNode analNode in pointsOfStructuralElements.Values)
             {
                 Tekla.Structures.Geometry3d.Vector nodePoint = analNode.Position;
                 Utils.WritePoint(nodePoint, bw);
                 Utils.WriteIntPoint(nodePoint, bw);
-                bw.Write(guid);
-                guid++; 
+                bw.Write(nodeId);
+                nodeId++; 
             }
         }
         private void WriteEdgeHinges(BinaryWriter bw)
