@@ -56,50 +56,50 @@ namespace TeklaApiDLL
 			this.coordSys = this.ModelPart.GetCoordinateSystem();
 			foreach (AnalysisArea analysisArea in analysisPart.AnalysisAreas)
 			{
-				List<AnalysisEdge> list = analysisArea.Area.Edges;
-				List<Point> list2 = (from x in analysisArea.Area.Positions
+				List<AnalysisEdge> edges = analysisArea.Area.Edges;
+				List<Point> starts = (from x in analysisArea.Area.Positions
 				select x.Node.Position).ToList<Point>();
 				// End point of each edge: the next node of its own loop, the last wrapping to the first.
-				List<Point> ends = list2.Skip(1).Concat(list2.Take(1)).ToList<Point>();
+				List<Point> ends = starts.Skip(1).Concat(starts.Take(1)).ToList<Point>();
 				// An area with fewer than three corner nodes is skipped entirely: no loop, no
 				// thickness and no edge hinges come from it.
-				if (list2.Count >= 3)
+				if (starts.Count >= 3)
 				{
-					this.AddLoopFromPoints(list2, false);
+					this.AddLoopFromPoints(starts, false);
 					foreach (AnalysisAreaPolygon analysisAreaPolygon in analysisArea.AreaHoles)
 					{
-						List<Point> list3 = (from x in analysisAreaPolygon.Positions
+						List<Point> holePoints = (from x in analysisAreaPolygon.Positions
 						select x.Node.Position).ToList<Point>();
-						if (list3.Count >= 3)
+						if (holePoints.Count >= 3)
 						{
-							this.AddLoopFromPoints(list3, true);
+							this.AddLoopFromPoints(holePoints, true);
 							// Hole edges and their start and end points are appended after the outer
 							// ones, so the release check below also covers hole boundaries.
-							list.AddRange(analysisAreaPolygon.Edges);
-							list2.AddRange(list3);
-							ends.AddRange(list3.Skip(1).Concat(list3.Take(1)));
+							edges.AddRange(analysisAreaPolygon.Edges);
+							starts.AddRange(holePoints);
+							ends.AddRange(holePoints.Skip(1).Concat(holePoints.Take(1)));
 						}
 					}
 					// Thickness is overwritten for each valid area, so the last area with three or
 					// more nodes sets the value that is written.
 					this.thickness = analysisArea.Thickness;
-					for (int i = 0; i < list.Count; i++)
+					for (int i = 0; i < edges.Count; i++)
 					{
 						// An edge only becomes a hinge when some component is not static or some
 						// spring differs from zero by 0.01 or more. Fully fixed edges produce no
 						// record.
-						if (!list[i].Connectivity.Connectivity.All((AnalysisConnectivity.ConnectivityEnum x) => x == AnalysisConnectivity.ConnectivityEnum.Connection_static) || !list[i].Connectivity.Spring.All((double x) => Utils.CloseEnough(x, 0.0, 0.01)))
+						if (!edges[i].Connectivity.Connectivity.All((AnalysisConnectivity.ConnectivityEnum x) => x == AnalysisConnectivity.ConnectivityEnum.Connection_static) || !edges[i].Connectivity.Spring.All((double x) => Utils.CloseEnough(x, 0.0, 0.01)))
 						{
 							EdgeHinge edgeHinge = new EdgeHinge();
-							edgeHinge.StartPoint = list2[i];
+							edgeHinge.StartPoint = starts[i];
 							edgeHinge.EndPoint = ends[i];
-							edgeHinge.ObjectForUniqueId = list[i];
-							edgeHinge.Ux = new Stiffness(list[i].Connectivity.Connectivity[0], list[i].Connectivity.Spring[0]);
-							edgeHinge.Uy = new Stiffness(list[i].Connectivity.Connectivity[1], list[i].Connectivity.Spring[1]);
-							edgeHinge.Uz = new Stiffness(list[i].Connectivity.Connectivity[2], list[i].Connectivity.Spring[2]);
-							edgeHinge.Rx = new Stiffness(list[i].Connectivity.Connectivity[3], list[i].Connectivity.Spring[3]);
-							edgeHinge.Ry = new Stiffness(list[i].Connectivity.Connectivity[4], list[i].Connectivity.Spring[4]);
-							edgeHinge.Rz = new Stiffness(list[i].Connectivity.Connectivity[5], list[i].Connectivity.Spring[5]);
+							edgeHinge.ObjectForUniqueId = edges[i];
+							edgeHinge.Ux = new Stiffness(edges[i].Connectivity.Connectivity[0], edges[i].Connectivity.Spring[0]);
+							edgeHinge.Uy = new Stiffness(edges[i].Connectivity.Connectivity[1], edges[i].Connectivity.Spring[1]);
+							edgeHinge.Uz = new Stiffness(edges[i].Connectivity.Connectivity[2], edges[i].Connectivity.Spring[2]);
+							edgeHinge.Rx = new Stiffness(edges[i].Connectivity.Connectivity[3], edges[i].Connectivity.Spring[3]);
+							edgeHinge.Ry = new Stiffness(edges[i].Connectivity.Connectivity[4], edges[i].Connectivity.Spring[4]);
+							edgeHinge.Rz = new Stiffness(edges[i].Connectivity.Connectivity[5], edges[i].Connectivity.Spring[5]);
 							this.edgeHinges.Add(edgeHinge);
 						}
 					}
