@@ -60,7 +60,7 @@ namespace TeklaApiDLL
 				List<Point> starts = (from x in analysisArea.Area.Positions
 				select x.Node.Position).ToList<Point>();
 				// End point of each edge: the next node of its own loop, the last wrapping to the first.
-				List<Point> ends = starts.Skip(1).Concat(starts.Take(1)).ToList<Point>();
+				List<Point> ends = starts.Skip(1).Concat(starts.Take(1)).ToList();
 				// An area with fewer than three corner nodes is skipped entirely: no loop, no
 				// thickness and no edge hinges come from it.
 				if (starts.Count >= 3)
@@ -88,7 +88,7 @@ namespace TeklaApiDLL
 						// An edge only becomes a hinge when some component is not static or some
 						// spring differs from zero by 0.01 or more. Fully fixed edges produce no
 						// record.
-						if (!edges[i].Connectivity.Connectivity.All((AnalysisConnectivity.ConnectivityEnum x) => x == AnalysisConnectivity.ConnectivityEnum.Connection_static) || !edges[i].Connectivity.Spring.All((double x) => Utils.CloseEnough(x, 0.0, 0.01)))
+						if (!edges[i].Connectivity.Connectivity.All(x => x == AnalysisConnectivity.ConnectivityEnum.Connection_static) || !edges[i].Connectivity.Spring.All(x => Utils.CloseEnough(x, 0.0, 0.01)))
 						{
 							EdgeHinge edgeHinge = new EdgeHinge();
 							edgeHinge.StartPoint = starts[i];
