@@ -81,9 +81,9 @@ namespace TeklaApiDLL {
             if (part != null) {
                 TransformationPlane currentTransformationPlane = workPlaneHandler.GetCurrentTransformationPlane();
                 Solid solid = part.GetSolid();
-                Point point = solid.MinimumPoint;
+                Point minimumPoint = solid.MinimumPoint;
                 Point maximumPoint = solid.MaximumPoint;
-                Point point2 = Utils.CalculateCenterPoint(point, maximumPoint);
+                Point centerPoint = Utils.CalculateCenterPoint(minimumPoint, maximumPoint);
 
                 CoordinateSystem modelPartCoordSys = part.GetCoordinateSystem();
                 TransformationPlane transformationPlane = new TransformationPlane(modelPartCoordSys);
@@ -91,15 +91,15 @@ namespace TeklaApiDLL {
 
                 // The solid must be fetched again after the plane switch, because its extents
                 // depend on the current plane.
-                Solid solid2 = part.GetSolid();
-                Point minimumPoint = solid2.MinimumPoint;
-                Point maximumPoint2 = solid2.MaximumPoint;
-                double x = (maximumPoint2.X - minimumPoint.X) / 2.0;
-                double y = (maximumPoint2.Y - minimumPoint.Y) / 2.0;
-                double z = (maximumPoint2.Z - minimumPoint.Z) / 2.0;
+                Solid localSolid = part.GetSolid();
+                Point localMinimumPoint = localSolid.MinimumPoint;
+                Point localMaximumPoint = localSolid.MaximumPoint;
+                double x = (localMaximumPoint.X - localMinimumPoint.X) / 2.0;
+                double y = (localMaximumPoint.Y - localMinimumPoint.Y) / 2.0;
+                double z = (localMaximumPoint.Z - localMinimumPoint.Z) / 2.0;
 
                 workPlaneHandler.SetCurrentTransformationPlane(currentTransformationPlane);
-                returnBB = new OBB(point2, modelPartCoordSys.AxisX, modelPartCoordSys.AxisY, modelPartCoordSys.AxisX.Cross(modelPartCoordSys.AxisY), x, y, z);
+                returnBB = new OBB(centerPoint, modelPartCoordSys.AxisX, modelPartCoordSys.AxisY, modelPartCoordSys.AxisX.Cross(modelPartCoordSys.AxisY), x, y, z);
             }
             return returnBB;
         }
