@@ -12,18 +12,18 @@ namespace TeklaApiDLL
 		internal Contour(List<ICurve> contour, List<double> roundings, bool isHole, double editingTolerance)
 		{
 			this.contour = contour;
-			List<Point> list = Utils.CurvesToPoints(contour);
-			for (int i = 0; i < list.Count; i++)
+			List<Point> points = Utils.CurvesToPoints(contour);
+			for (int i = 0; i < points.Count; i++)
 			{
 				// A rounding within editingTolerance of zero gives the point a default chamfer.
 				// Any other value becomes a rounding chamfer with that radius.
 				if (Utils.CloseEnough(roundings[i], 0.0, editingTolerance))
 				{
-					this.ContourPoints.Add(new ContourPoint(new Point(list[i]), new Chamfer()));
+					this.ContourPoints.Add(new ContourPoint(new Point(points[i]), new Chamfer()));
 				}
 				else
 				{
-					this.ContourPoints.Add(new ContourPoint(new Point(list[i]), new Chamfer(roundings[i], 0.0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
+					this.ContourPoints.Add(new ContourPoint(new Point(points[i]), new Chamfer(roundings[i], 0.0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
 				}
 			}
 			this.IsHole = isHole;
