@@ -21,13 +21,13 @@ namespace TeklaApiDLL
             Random rnd = new Random();
             if (grid == null)
             {
-                int Id = rnd.Next(Int32.MaxValue);
+                int id = rnd.Next(Int32.MaxValue);
                 Levels[0] = new Level
                 {
                     Elevation = 0,
                     Name = "+0",
-                    UniqueId = Id.ToString(),
-                    Id = Id
+                    UniqueId = id.ToString(),
+                    Id = id
                 };
             }
             else
@@ -39,14 +39,14 @@ namespace TeklaApiDLL
                 Levels = new Level[sCoordinates.Length];
                 for (int i = 0; i < sCoordinates.Length; i++)
                 {
-                    int Id = rnd.Next(Int32.MaxValue);
+                    int id = rnd.Next(Int32.MaxValue);
                     Levels[i] = new Level
                     {
                         Elevation =
                             Double.Parse(sCoordinates[i].Replace(',', '.'), CultureInfo.InvariantCulture),
                         Name = sLabels[i],
-                        UniqueId = Id.ToString(),
-                        Id = Id
+                        UniqueId = id.ToString(),
+                        Id = id
                     };
                 }
             }
