@@ -11,16 +11,16 @@ namespace TeklaApiDLL
 		/// <summary>
 		/// beamPoints must hold at least two points; index 0 is the start and index 1 the end.
 		/// </summary>
-		internal LoadActionLine(AnalysisDecomposedLoad lineLoad, Tekla.Structures.Geometry3d.Point[] beamPoints, Dictionary<int, int> partIdToAnalysisIdMap, LevelsData levelsData, TargetVersion targetVersion) : base(lineLoad, levelsData, targetVersion)
+		internal LoadActionLine(AnalysisDecomposedLoad lineLoad, Tekla.Structures.Geometry3d.Point[] beamPoints, Dictionary<int, int> memberIdToAnalysisIdMap, LevelsData levelsData, TargetVersion targetVersion) : base(lineLoad, levelsData, targetVersion)
 		{
 			Category = RevitCategory.OST_LineLoads;
 			actionType = ActionType.Line;
 			locationType = LocationType.Curve;
 
 			// Ids without an entry in the map keep their attached-object id unchanged.
-			if (partIdToAnalysisIdMap.ContainsKey(worksOnElement.ID))
+			if (memberIdToAnalysisIdMap.ContainsKey(worksOnElement.ID))
 			{
-				worksOnElement = new Tekla.Structures.Identifier(partIdToAnalysisIdMap[worksOnElement.ID]);
+				worksOnElement = new Tekla.Structures.Identifier(memberIdToAnalysisIdMap[worksOnElement.ID]);
 			}
 
 			double firstValue = 0,
