@@ -28,8 +28,8 @@ namespace TeklaApiDLL
 
 			// A unit vector from start to end lets the distances below be measured in model length
 			// units along the beam.
-			Tekla.Structures.Geometry3d.Vector StartToEnd = (new Tekla.Structures.Geometry3d.Vector(beamPoints[1] - beamPoints[0])).GetNormal();
-			Tekla.Structures.Geometry3d.Vector EndToStart = -1 * StartToEnd.GetNormal();
+			Tekla.Structures.Geometry3d.Vector startToEnd = (new Tekla.Structures.Geometry3d.Vector(beamPoints[1] - beamPoints[0])).GetNormal();
+			Tekla.Structures.Geometry3d.Vector endToStart = -1 * startToEnd.GetNormal();
 
 			if (lineLoad is AnalysisDecomposedMemberLoad)
 			{
@@ -38,15 +38,15 @@ namespace TeklaApiDLL
 				// The start point moves inward from the beam start and the end point inward from
 				// the beam end, e.g. on a 6000 long beam with distances 500 and 1000 the load
 				// spans 500 to 5000.
-				startPoint = beamPoints[0] + (Tekla.Structures.Geometry3d.Point)((lineLoad as AnalysisDecomposedMemberLoad).StartDistance * StartToEnd);
-				endPoint = beamPoints[1] + (Tekla.Structures.Geometry3d.Point)((lineLoad as AnalysisDecomposedMemberLoad).EndDistance * EndToStart);
+				startPoint = beamPoints[0] + (Tekla.Structures.Geometry3d.Point)((lineLoad as AnalysisDecomposedMemberLoad).StartDistance * startToEnd);
+				endPoint = beamPoints[1] + (Tekla.Structures.Geometry3d.Point)((lineLoad as AnalysisDecomposedMemberLoad).EndDistance * endToStart);
 			}
 			else if (lineLoad is AnalysisDecomposedBarLoad)
 			{
 				firstValue = (lineLoad as AnalysisDecomposedBarLoad).StartValue;
 				secondValue = (lineLoad as AnalysisDecomposedBarLoad).EndValue;
-				startPoint = beamPoints[0] + (Tekla.Structures.Geometry3d.Point)((lineLoad as AnalysisDecomposedBarLoad).StartDistance * StartToEnd);
-				endPoint = beamPoints[1] + (Tekla.Structures.Geometry3d.Point)((lineLoad as AnalysisDecomposedBarLoad).EndDistance * EndToStart);
+				startPoint = beamPoints[0] + (Tekla.Structures.Geometry3d.Point)((lineLoad as AnalysisDecomposedBarLoad).StartDistance * startToEnd);
+				endPoint = beamPoints[1] + (Tekla.Structures.Geometry3d.Point)((lineLoad as AnalysisDecomposedBarLoad).EndDistance * endToStart);
 
 			}
 			else
