@@ -120,7 +120,7 @@ namespace TeklaApiDLL
         /// </summary>
         internal MaterialData(TSA.AnalysisMaterial material, MaterialRecognitionData materialRecognitionData, Part part)
         {
-            InitalizeMaterialData(material.Name, Utils.ConvertMaterialTo<RevitMaterialClass>(material.MaterialType), material.ModulusOfElasticity, material.Density, material.PoissonsRatio, material.ThermalDilatation, material.DampingFactor, part, materialRecognitionData);
+            InitializeMaterialData(material.Name, Utils.ConvertMaterialTo<RevitMaterialClass>(material.MaterialType), material.ModulusOfElasticity, material.Density, material.PoissonsRatio, material.ThermalDilatation, material.DampingFactor, part, materialRecognitionData);
         }
         internal MaterialData(Material material, MaterialRecognitionData materialRecognitionData, Part part)
         {
@@ -130,7 +130,7 @@ namespace TeklaApiDLL
             if (materialexists)
             {
                 // The catalog item carries no damping factor, so zero is passed.
-                InitalizeMaterialData(item.MaterialName, Utils.ConvertMaterialTo<RevitMaterialClass>(item.Type), item.ModulusOfElasticity, item.PlateDensity, item.PoissonsRatio, item.ThermalDilatation, 0, part, materialRecognitionData);
+                InitializeMaterialData(item.MaterialName, Utils.ConvertMaterialTo<RevitMaterialClass>(item.Type), item.ModulusOfElasticity, item.PlateDensity, item.PoissonsRatio, item.ThermalDilatation, 0, part, materialRecognitionData);
             }
         }
 
@@ -138,7 +138,7 @@ namespace TeklaApiDLL
         /// Precedence is a saved user mapping, then an automatic match on the part's strength
         /// class, then on the Tekla name, and otherwise the raw properties.
         /// </summary>
-        private void InitalizeMaterialData(string teklaName, RevitMaterialClass materialClass, double modulusOfElasticity, double density, double poissonRatio, double thermalDilatation, double dampingFactor, Part part, MaterialRecognitionData materialRecognitionData)
+        private void InitializeMaterialData(string teklaName, RevitMaterialClass materialClass, double modulusOfElasticity, double density, double poissonRatio, double thermalDilatation, double dampingFactor, Part part, MaterialRecognitionData materialRecognitionData)
         {
             Name = teklaName;
             AxisMaterial axisMaterial = null;
