@@ -145,11 +145,11 @@ namespace TeklaApiDLL
             bool ok = false;
             if (part != null)
             {
-                string n = "";
+                string strengthClass = "";
                 // The strength class is tried first because it can match a standard name when the
                 // Tekla material name does not.
-                if (part.GetReportProperty("MATERIAL.STRENGTH_CLASS", ref n))
-                    ok = axisMats.GetMaterial(n, out axisMaterial);
+                if (part.GetReportProperty("MATERIAL.STRENGTH_CLASS", ref strengthClass))
+                    ok = axisMats.GetMaterial(strengthClass, out axisMaterial);
             }
             if (!ok)
                 ok = axisMats.GetMaterial(Name, out axisMaterial);
@@ -157,10 +157,10 @@ namespace TeklaApiDLL
             // choice is never overridden.
             if (materialRecognitionData != null && materialRecognitionData.List.Where(x => x.TeklaName == teklaName).Any())
             {
-                var alreadyExists = materialRecognitionData.List.Where(x => x.TeklaName == teklaName).First();
+                var savedRecognition = materialRecognitionData.List.Where(x => x.TeklaName == teklaName).First();
                 // The saved recognition type is kept, so a manual choice stays marked as manual.
-                AssignedMaterial = alreadyExists.AxisMaterial;
-                MatRecType = alreadyExists.RecognitionType;
+                AssignedMaterial = savedRecognition.AxisMaterial;
+                MatRecType = savedRecognition.RecognitionType;
                 IsAxisMaterial = true;
             }
             else if (ok)
