@@ -15,7 +15,7 @@ namespace TeklaApiDLL
         /// <summary>
         /// Whether the material already exists in the project
         /// </summary>
-        public bool MaterialExists { get { return materialexists; } }
+        public bool MaterialExists { get { return materialExists; } }
         /// <summary>
         /// The class of the material, it could be Concrete, Wood, Metal, Steel or NoClass (when theres no information about the type of material) 
         /// </summary>
@@ -66,7 +66,7 @@ namespace TeklaApiDLL
         public AxisMaterial AssignedMaterial = new AxisMaterial();
         private string woodGrade = "";
         private string woodSpecies = "";
-        private bool materialexists = true;
+        private bool materialExists = true;
 
         /// <summary>
         /// The field order here is the stream format, so a reader must consume values in exactly
@@ -126,8 +126,8 @@ namespace TeklaApiDLL
         {
             // When the catalog has no such material, nothing else is initialized and WriteData
             // emits false followed by an empty name and zeroed properties.
-            materialexists = GetMaterialItem(material, out TSC.MaterialItem item);
-            if (materialexists)
+            materialExists = GetMaterialItem(material, out TSC.MaterialItem item);
+            if (materialExists)
             {
                 // The catalog item carries no damping factor, so zero is passed.
                 InitializeMaterialData(item.MaterialName, Utils.ConvertMaterialTo<RevitMaterialClass>(item.Type), item.ModulusOfElasticity, item.PlateDensity, item.PoissonsRatio, item.ThermalDilatation, 0, part, materialRecognitionData);
