@@ -33,9 +33,9 @@ namespace TeklaApiDLL {
                 while (loops.MoveNext()) {
                     List<Point> points = new List<Point>();
 
-                    VertexEnumerator pointList = loops.Current.GetVertexEnumerator();
-                    while (pointList.MoveNext()) {
-                        Point curPoint = pointList.Current as Point;
+                    VertexEnumerator vertices = loops.Current.GetVertexEnumerator();
+                    while (vertices.MoveNext()) {
+                        Point curPoint = vertices.Current as Point;
                         points.Add(curPoint);
                     }
 
