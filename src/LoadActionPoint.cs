@@ -12,7 +12,7 @@ namespace TeklaApiDLL
 		/// Only the vertical component is kept for member, bar and area loads; the moment is zero
 		/// for them.
 		/// </summary>
-		internal LoadActionPoint(AnalysisDecomposedLoad nodeLoad, Tekla.Structures.Geometry3d.Point point, LevelsData levelsData, TargetVersion targetVersion) : base(nodeLoad, levelsData, targetVersion)
+		internal LoadActionPoint(AnalysisDecomposedLoad decomposedLoad, Tekla.Structures.Geometry3d.Point point, LevelsData levelsData, TargetVersion targetVersion) : base(decomposedLoad, levelsData, targetVersion)
 		{
 			Category = RevitCategory.OST_PointLoads;
 			actionType = ActionType.Point;
@@ -21,25 +21,25 @@ namespace TeklaApiDLL
 
 			// If the load is none of the four handled kinds, force and moment stay null when
 			// written.
-			if (nodeLoad is AnalysisDecomposedNodeLoad)
+			if (decomposedLoad is AnalysisDecomposedNodeLoad)
 			{
-				force = (nodeLoad as AnalysisDecomposedNodeLoad).F;
-				moment = (nodeLoad as AnalysisDecomposedNodeLoad).M;
+				force = (decomposedLoad as AnalysisDecomposedNodeLoad).F;
+				moment = (decomposedLoad as AnalysisDecomposedNodeLoad).M;
 			}
-			else if (nodeLoad is AnalysisDecomposedMemberLoad)
+			else if (decomposedLoad is AnalysisDecomposedMemberLoad)
 			{
-				force = new Tekla.Structures.Geometry3d.Point(0, 0, (nodeLoad as AnalysisDecomposedMemberLoad).StartValue);
+				force = new Tekla.Structures.Geometry3d.Point(0, 0, (decomposedLoad as AnalysisDecomposedMemberLoad).StartValue);
 				moment = new Tekla.Structures.Geometry3d.Point(0, 0, 0);
 			}
-			else if (nodeLoad is AnalysisDecomposedBarLoad)
+			else if (decomposedLoad is AnalysisDecomposedBarLoad)
 			{
-				force = new Tekla.Structures.Geometry3d.Point(0, 0, (nodeLoad as AnalysisDecomposedBarLoad).StartValue);
+				force = new Tekla.Structures.Geometry3d.Point(0, 0, (decomposedLoad as AnalysisDecomposedBarLoad).StartValue);
 				moment = new Tekla.Structures.Geometry3d.Point(0, 0, 0);
 			}
-			else if (nodeLoad is AnalysisDecomposedAreaLoad)
+			else if (decomposedLoad is AnalysisDecomposedAreaLoad)
 			{
 				// An area load becomes a point load using only its first magnitude.
-				force = new Tekla.Structures.Geometry3d.Point(0, 0, (nodeLoad as AnalysisDecomposedAreaLoad).Magnitudes[0]);
+				force = new Tekla.Structures.Geometry3d.Point(0, 0, (decomposedLoad as AnalysisDecomposedAreaLoad).Magnitudes[0]);
 				moment = new Tekla.Structures.Geometry3d.Point(0, 0, 0);
 			}
 		}
