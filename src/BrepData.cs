@@ -35,8 +35,7 @@ namespace TeklaApiDLL {
 
                     VertexEnumerator vertices = loops.Current.GetVertexEnumerator();
                     while (vertices.MoveNext()) {
-                        Point curPoint = vertices.Current as Point;
-                        points.Add(curPoint);
+                        points.Add(vertices.Current as Point);
                     }
 
                     contour.AddCurves(Utils.PointsToCurves(new List<Point>(points)));
