@@ -170,18 +170,18 @@ namespace TeklaApiDLL
 		{
 			int id = br.ReadInt32();
 			double diameter = Utils.ConvertMToMm(br.ReadDouble());
-			double lenght = Utils.ConvertMToMm(br.ReadDouble());
+			double length = Utils.ConvertMToMm(br.ReadDouble());
 
 			if (br.ReadBoolean())
 			{
-				StirrupImport stirrup = new StirrupImport(id, diameter, lenght);
+				StirrupImport stirrup = new StirrupImport(id, diameter, length);
 				stirrup.ReadData(br);
 
 				return stirrup;
 			}
 			else
 			{
-				HairpinImport hairpin = new HairpinImport(id, diameter, lenght);
+				HairpinImport hairpin = new HairpinImport(id, diameter, length);
 				hairpin.ReadData(br);
 
 				return hairpin;
