@@ -63,7 +63,7 @@ namespace TeklaApiDLL
 	}
 	internal class ReinforcementImport
 	{
-		private static Random r = new Random();
+		private static Random random = new Random();
 
 		private bool isBottomReinforcement;
 
@@ -138,13 +138,13 @@ namespace TeklaApiDLL
 		/// </summary>
 		internal int GetRandomId()
 		{
-			int rndInt;
+			int id;
 			do
 			{
-				rndInt = r.Next(int.MaxValue);
-			} while (Representations.Any(x => x.Id == rndInt));
+				id = random.Next(int.MaxValue);
+			} while (Representations.Any(x => x.Id == id));
 
-			return rndInt;
+			return id;
 		}
 	}
 	internal abstract class ReinforcementRepImport
