@@ -212,17 +212,17 @@ namespace TeklaApiDLL
 			int controlPointCount = br.ReadInt32();
 			for (int i = 0; i < controlPointCount; i++)
 			{
-				Tekla.Structures.Geometry3d.Point tmpPoint = Utils.ReadPoint(br);
+				Tekla.Structures.Geometry3d.Point controlPoint = Utils.ReadPoint(br);
 				double radius = br.ReadDouble();
 				// A radius within 0.01 of zero gives a plain corner instead of a rounding.
 				if (Utils.CloseEnough(radius, 0, 0.01))
 				{
-					ContourPoints.Add(new ContourPoint(new Tekla.Structures.Geometry3d.Point(tmpPoint), new Chamfer()));
+					ContourPoints.Add(new ContourPoint(new Tekla.Structures.Geometry3d.Point(controlPoint), new Chamfer()));
 
 				}
 				else
 				{
-					ContourPoints.Add(new ContourPoint(new Tekla.Structures.Geometry3d.Point(tmpPoint), new Chamfer(radius, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
+					ContourPoints.Add(new ContourPoint(new Tekla.Structures.Geometry3d.Point(controlPoint), new Chamfer(radius, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
 				}
 			}
 
@@ -279,15 +279,15 @@ namespace TeklaApiDLL
 			int controlPointCount = br.ReadInt32();
 			for (int i = 0; i < controlPointCount; i++)
 			{
-				Point tmpPoint = Utils.ReadPoint(br);
+				Point controlPoint = Utils.ReadPoint(br);
 				double radius = br.ReadDouble();
 				if (Utils.CloseEnough(radius, 0, 0.01))
 				{
-					ContourPoints.Add(new ContourPoint(new Point(tmpPoint), new Chamfer()));
+					ContourPoints.Add(new ContourPoint(new Point(controlPoint), new Chamfer()));
 				}
 				else
 				{
-					ContourPoints.Add(new ContourPoint(new Point(tmpPoint), new Chamfer(radius, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
+					ContourPoints.Add(new ContourPoint(new Point(controlPoint), new Chamfer(radius, 0, Chamfer.ChamferTypeEnum.CHAMFER_ROUNDING)));
 				}
 			}
 		}
