@@ -55,8 +55,8 @@ namespace TeklaApiDLL
             // Each surface entry either carries an inline stirrup shape or refers to an existing
             // one by id; RepresentationIds and OperatorVectors gain one item per entry and stay
             // index-aligned.
-            int surf = br.ReadInt32();
-            for (int i = 0; i < surf; i++)
+            int surfaceCount = br.ReadInt32();
+            for (int i = 0; i < surfaceCount; i++)
             {
                 bool isRep = br.ReadBoolean();
                 if (isRep)
