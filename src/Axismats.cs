@@ -134,19 +134,19 @@ namespace TeklaApiDLL
         internal IEnumerable<AxisMaterial> GetMaterialsOf(AxisStandard Standard)
         {
             // Filtering is deferred, so the query runs each time the result is enumerated.
-            return materials.Where(AxisMaterial => AxisMaterial.ExportStandard == Standard);
+            return materials.Where(x => x.ExportStandard == Standard);
         }
 
         internal IEnumerable<AxisMaterial> GetMaterialsOf(int TypeCode)
         {
-            return materials.Where(AxisMaterial => AxisMaterial.TypeCode == TypeCode);
+            return materials.Where(x => x.TypeCode == TypeCode);
         }
 
         internal IEnumerable<AxisMaterial> GetMaterialsOf(AxisStandard Standard, int TypeCode)
         {
             return materials.Where(
-                AxisMaterial => AxisMaterial.TypeCode == TypeCode &&
-                AxisMaterial.ExportStandard == Standard);
+                x => x.TypeCode == TypeCode &&
+                x.ExportStandard == Standard);
         }
     }
 
