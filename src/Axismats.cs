@@ -43,9 +43,9 @@ namespace TeklaApiDLL
         /// Code 6 and any unknown code fall back to Eurocode, so an unexpected attribute never
         /// stops loading.
         /// </summary>
-        private AxisStandard GetStandard(string S)
+        private AxisStandard GetStandard(string code)
         {
-            switch(S)
+            switch(code)
             {
                 case "1": return AxisStandard.easMSZ;
                 case "2": return AxisStandard.easEC;
@@ -85,14 +85,14 @@ namespace TeklaApiDLL
             XmlNode node = doc.DocumentElement.ChildNodes[0];
             while (node != null)
             {
-                string astr = node.Attributes["Standard"].Value;
-                AxisStandard axstd = GetStandard(astr);
+                string standardCode = node.Attributes["Standard"].Value;
+                AxisStandard standard = GetStandard(standardCode);
                 XmlNode childnode = node.ChildNodes[0];
                 while (childnode != null)
                 {
                     AxisMaterial mat = new AxisMaterial();
                     mat.Name = childnode.InnerText;
-                    mat.ExportStandard = axstd;
+                    mat.ExportStandard = standard;
                     mat.TypeCode = int.Parse(childnode.Attributes["TypeCode"].Value);
                     materials.Add(mat);
                     childnode = childnode.NextSibling;
