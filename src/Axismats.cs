@@ -187,8 +187,8 @@ namespace TeklaApiDLL
         {
             // Appends without removing duplicates; LoadData clears first so the loaded file
             // replaces the contents.
-            if (other is MaterialRecognitionData otherExportKeyData)
-                List.AddRange(otherExportKeyData.List);
+            if (other is MaterialRecognitionData otherRecognitionData)
+                List.AddRange(otherRecognitionData.List);
         }
         protected override void SaveData(string fileName)
         {
