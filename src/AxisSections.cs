@@ -31,12 +31,9 @@ namespace TeklaApiDLL
             if (fData.DocumentElement.ChildNodes.Count > 0)
             {
                 XmlNode Node = fData.DocumentElement.ChildNodes[0];
-                string Value = "";
-                string ZString = "";
                 while (Node != null)
                 {
-                    Value = Node.Attributes["TypeName"].Value;
-                    List.Add(Value);
+                    List.Add(Node.Attributes["TypeName"].Value);
                     Node = Node.NextSibling;
                 }
                 return true;
