@@ -24,7 +24,7 @@ namespace TeklaApiDLL
         /// Adds each type node's name to the list, which is appended to and not cleared. Every
         /// node must have a TypeName attribute.
         /// </summary>
-        internal bool GetTypes(ref List<string> List)
+        internal bool GetTypes(ref List<string> names)
         {
             if (fData == null) return false;
 
@@ -33,7 +33,7 @@ namespace TeklaApiDLL
                 XmlNode Node = fData.DocumentElement.ChildNodes[0];
                 while (Node != null)
                 {
-                    List.Add(Node.Attributes["TypeName"].Value);
+                    names.Add(Node.Attributes["TypeName"].Value);
                     Node = Node.NextSibling;
                 }
                 return true;
@@ -46,7 +46,7 @@ namespace TeklaApiDLL
         /// Index is a position among type nodes, not a TypeID; an index out of range throws. A type
         /// with no subtype children gives a null first node and adds nothing.
         /// </summary>
-        internal bool GetSubtypes(int Index, ref List<string> List)
+        internal bool GetSubtypes(int Index, ref List<string> names)
         {
             if (fData == null) return false;
 
@@ -55,7 +55,7 @@ namespace TeklaApiDLL
                 XmlNode Node = fData.DocumentElement.ChildNodes[Index].ChildNodes[0];
                 while (Node != null)
                 {
-                    List.Add(Node.Attributes["SubTypeName"].Value);
+                    names.Add(Node.Attributes["SubTypeName"].Value);
                     Node = Node.NextSibling;
                 }
                 return true;
@@ -127,7 +127,7 @@ namespace TeklaApiDLL
         /// Both indexes are positions among child nodes; out-of-range values throw rather than
         /// returning false. Section names are appended in document order.
         /// </summary>
-        internal bool GetSections(int TypeIndex, int SubTypeIndex, ref List<string> List)
+        internal bool GetSections(int TypeIndex, int SubTypeIndex, ref List<string> names)
         {
             if (fData == null) return false;
 
@@ -136,7 +136,7 @@ namespace TeklaApiDLL
                 XmlNode Node = fData.DocumentElement.ChildNodes[TypeIndex].ChildNodes[SubTypeIndex].ChildNodes[0];
                 while (Node != null)
                 {
-                    List.Add(Node.Attributes["SectionName"].Value);
+                    names.Add(Node.Attributes["SectionName"].Value);
                     Node = Node.NextSibling;
                 }
                 return true;
