@@ -306,26 +306,26 @@ namespace TeklaApiDLL
 
             if (Teklasithato)
             {
-                var teklaProfile1 = GetProfile(originalName);
-                var teklaProfile2 = GetProfile(hotString);
-                var teklaProfile3 = GetProfile(coldString);
-                var teklaProfile4 = GetProfile(ReplaceWhitespace(originalName, ""));
+                var exactProfile = GetProfile(originalName);
+                var hotProfile = GetProfile(hotString);
+                var coldProfile = GetProfile(coldString);
+                var unspacedProfile = GetProfile(ReplaceWhitespace(originalName, ""));
 
                 // Lookup order is the exact name, the hot-rolled form, the cold-formed form, then
                 // the name without spaces. The first name that exists in the catalog wins.
-                if (!IsProfileEmpty(teklaProfile1))
+                if (!IsProfileEmpty(exactProfile))
                 {
                     Name = originalName;
                 }
-                else if (!IsProfileEmpty(teklaProfile2))
+                else if (!IsProfileEmpty(hotProfile))
                 {
                     Name = hotString;
                 }
-                else if (!IsProfileEmpty(teklaProfile3))
+                else if (!IsProfileEmpty(coldProfile))
                 {
                     Name = coldString;
                 }
-                else if (!IsProfileEmpty(teklaProfile4))
+                else if (!IsProfileEmpty(unspacedProfile))
                 {
                     Name = ReplaceWhitespace(originalName, "");
                 }
