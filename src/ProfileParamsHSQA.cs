@@ -10,13 +10,13 @@ namespace TeklaApiDLL
 			// follows this sequence. If the catalog item has no parameter with a listed symbol,
 			// Find returns null and reading .Value throws. That means every HSQA profile must
 			// define h, b1, s, t1, b2, t2 and c.
-			this.ProfileParameters.Add(new ProfileParameter("H", base.profileItemParams.Find((ProfileItemParameter x) => x.Symbol == "h").Value, false));
-			this.ProfileParameters.Add(new ProfileParameter("B", base.profileItemParams.Find((ProfileItemParameter x) => x.Symbol == "b1").Value, false));
-			this.ProfileParameters.Add(new ProfileParameter("tw", base.profileItemParams.Find((ProfileItemParameter x) => x.Symbol == "s").Value, false));
-			this.ProfileParameters.Add(new ProfileParameter("tf", base.profileItemParams.Find((ProfileItemParameter x) => x.Symbol == "t1").Value, false));
-			this.ProfileParameters.Add(new ProfileParameter("B1", base.profileItemParams.Find((ProfileItemParameter x) => x.Symbol == "b2").Value, false));
-			this.ProfileParameters.Add(new ProfileParameter("tf1", base.profileItemParams.Find((ProfileItemParameter x) => x.Symbol == "t2").Value, false));
-			this.ProfileParameters.Add(new ProfileParameter("c", base.profileItemParams.Find((ProfileItemParameter x) => x.Symbol == "c").Value, false));
+			this.ProfileParameters.Add(new ProfileParameter("H", base.profileItemParams.Find(x => x.Symbol == "h").Value, false));
+			this.ProfileParameters.Add(new ProfileParameter("B", base.profileItemParams.Find(x => x.Symbol == "b1").Value, false));
+			this.ProfileParameters.Add(new ProfileParameter("tw", base.profileItemParams.Find(x => x.Symbol == "s").Value, false));
+			this.ProfileParameters.Add(new ProfileParameter("tf", base.profileItemParams.Find(x => x.Symbol == "t1").Value, false));
+			this.ProfileParameters.Add(new ProfileParameter("B1", base.profileItemParams.Find(x => x.Symbol == "b2").Value, false));
+			this.ProfileParameters.Add(new ProfileParameter("tf1", base.profileItemParams.Find(x => x.Symbol == "t2").Value, false));
+			this.ProfileParameters.Add(new ProfileParameter("c", base.profileItemParams.Find(x => x.Symbol == "c").Value, false));
 		}
 	}
 }
