@@ -9,8 +9,7 @@ namespace TeklaApiDLL
       // Each of the seven slots takes an Int32 type and then a Double stiffness, in that order.
       for (int i = 0; i < Merevsegek.Length; i++)
       {
-        int TipusokAt = br.ReadInt32();
-        this.Tipusok[i] = (CsukloTip)TipusokAt;
+        this.Tipusok[i] = (CsukloTip)br.ReadInt32();
         this.Merevsegek[i] = br.ReadDouble();
       }
     }
