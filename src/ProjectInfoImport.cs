@@ -30,14 +30,14 @@ namespace TeklaApiDLL
             HasPicture = br.ReadBoolean();
             if (HasPicture)
 			    {
-				    var len1 = br.ReadInt32();
-				    if (len1 > 0)
+				    var pictureLength = br.ReadInt32();
+				    if (pictureLength > 0)
 				    {
 					    // Rejects a length larger than the bytes left, so a bad length fails
 					    // before allocating the buffer.
-					    if (len1 > br.BaseStream.Length - br.BaseStream.Position)
+					    if (pictureLength > br.BaseStream.Length - br.BaseStream.Position)
 						    throw new EndOfStreamException();
-					    screenshotStream = new MemoryStream(br.ReadBytes(len1));
+					    screenshotStream = new MemoryStream(br.ReadBytes(pictureLength));
 					    screenshotStream.Position = 0;
 					    ScreenShot = new System.Drawing.Bitmap(screenshotStream);
 				    }
