@@ -134,8 +134,7 @@ namespace TeklaApiDLL
         {
             CrossSection section = profile.GetCrossSection(0.0);
             List<Point> points = new List<Point>(section.OuterSurfacePoints);
-            List<ICurve> curves = Utils.PointsToCurves(points);
-            return curves;
+            return Utils.PointsToCurves(points);
         }
 
         private ProfileItem GetProfile(string profileString)
@@ -160,8 +159,7 @@ namespace TeklaApiDLL
         /// </summary>
         internal static StructuralSectionShape GetRevitSectionOfProfile(ProfileItem profile)
         {
-            ProfileItem.ProfileItemTypeEnum type = profile.ProfileItemType;
-            switch (type)
+            switch (profile.ProfileItemType)
             {
                 case ProfileItem.ProfileItemTypeEnum.PROFILE_I: return ConvertISubTypeToRevitSection(profile);
                 case ProfileItem.ProfileItemTypeEnum.PROFILE_U:
