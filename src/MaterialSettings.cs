@@ -298,21 +298,21 @@ namespace TeklaApiDLL
         /// <summary>
         /// Fills the materials combobox with the filtered materials.
         /// </summary>
-        private void FillMaterialsOf(int standardindex, int typeindx)
+        private void FillMaterialsOf(int standardIndex, int typeIndex)
         {
-            if (standardindex > 0 && typeindx > 0)
+            if (standardIndex > 0 && typeIndex > 0)
             {
-                var exportStandard = (AxisStandard)(standardindex - 1);
-                this.filteredMats = this.axisMaterials.GetMaterialsOf(exportStandard, typeindx - 1);
+                var exportStandard = (AxisStandard)(standardIndex - 1);
+                this.filteredMats = this.axisMaterials.GetMaterialsOf(exportStandard, typeIndex - 1);
             }
-            else if (standardindex > 0)
+            else if (standardIndex > 0)
             {
-                var exportStandard = (AxisStandard)(standardindex - 1);
+                var exportStandard = (AxisStandard)(standardIndex - 1);
                 this.filteredMats = this.axisMaterials.GetMaterialsOf(exportStandard);
             }
-            else if (typeindx > 0)
+            else if (typeIndex > 0)
             {
-                this.filteredMats = this.axisMaterials.GetMaterialsOf(typeindx - 1);
+                this.filteredMats = this.axisMaterials.GetMaterialsOf(typeIndex - 1);
             }
             else
             {
