@@ -180,15 +180,15 @@ namespace TeklaApiDLL
             // Builds the array once, so Any and the loop do not enumerate the query twice.
             // cbMaterials then lists the names in the same order as filteredMats, which
             // CbMaterials_SelectedIndexChanged relies on.
-            var axisMaterials = filteredMats as AxisMaterial[] ?? filteredMats.ToArray();
-            if (axisMaterials.Any())
+            var materials = filteredMats as AxisMaterial[] ?? filteredMats.ToArray();
+            if (materials.Any())
             {
                 cbMaterials.Enabled = true;
                 this.cbMaterials.BeginUpdate();
 
                 try
                 {
-                    foreach (var mat in axisMaterials)
+                    foreach (var mat in materials)
                     {
                         this.cbMaterials.Items.Add(mat.Name);
                     }
