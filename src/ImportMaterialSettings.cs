@@ -80,23 +80,23 @@ namespace TeklaApiDLL
 
         void FillImportedMats()
         {
-            var matsnodes = materials
+            var materialGroups = materials
                 .Skip(1)
                 .GroupBy(x => x.TypeCodeStr(), x => x);
             // A group whose entries all have empty names gets no header node.
-            var matsnodesfiltered = matsnodes.Where(g => g.Any(x => x.Name != ""));
-            foreach (var node in matsnodesfiltered)
+            var namedGroups = materialGroups.Where(g => g.Any(x => x.Name != ""));
+            foreach (var typeGroup in namedGroups)
             {
                 // A group with this key is left out of the tree entirely.
-                if (node.Key == "Nope") continue;
-                TreeNode teklaMatType = tvImportedMaterials.Nodes.Add(node.Key);
-                teklaMatType.NodeFont = new Font(tvImportedMaterials.Font, FontStyle.Bold);
-                foreach (var mtrl in node)
+                if (typeGroup.Key == "Nope") continue;
+                TreeNode typeNode = tvImportedMaterials.Nodes.Add(typeGroup.Key);
+                typeNode.NodeFont = new Font(tvImportedMaterials.Font, FontStyle.Bold);
+                foreach (var mtrl in typeGroup)
                 {
                     // Entries with an empty name get no node, so they are not in importantnodes
                     // either.
                     if (mtrl.Name == "") continue;
-                    TreeNode matNode = teklaMatType.Nodes.Add(mtrl.Name?.Trim() ?? "Unknown");
+                    TreeNode matNode = typeNode.Nodes.Add(mtrl.Name?.Trim() ?? "Unknown");
                     matNode.Tag = mtrl;
                     // Red marks an unresolved entry. FindNextUnsolvedNode looks for this colour,
                     // so both must use the same one.
