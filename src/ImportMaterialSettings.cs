@@ -20,7 +20,7 @@ namespace TeklaApiDLL
         /// Holds only leaf nodes whose Tag is a MaterialImport. The closing handler casts every Tag
         /// here without a check.
         /// </summary>
-        List<TreeNode> importantnodes = new List<TreeNode>();
+        List<TreeNode> materialNodes = new List<TreeNode>();
 
         internal ImportMaterialSettings(List<MaterialImport> materials)
         {
@@ -93,7 +93,7 @@ namespace TeklaApiDLL
                 typeNode.NodeFont = new Font(tvImportedMaterials.Font, FontStyle.Bold);
                 foreach (var mtrl in typeGroup)
                 {
-                    // Entries with an empty name get no node, so they are not in importantnodes
+                    // Entries with an empty name get no node, so they are not in materialNodes
                     // either.
                     if (mtrl.Name == "") continue;
                     TreeNode matNode = typeNode.Nodes.Add(mtrl.Name?.Trim() ?? "Unknown");
@@ -102,7 +102,7 @@ namespace TeklaApiDLL
                     // so both must use the same one.
                     matNode.ForeColor = mtrl.AssignedMaterial == null ? Color.Red : Color.Black;
                     matNode.NodeFont = new Font(tvImportedMaterials.Font, FontStyle.Regular);
-                    importantnodes.Add(matNode);
+                    materialNodes.Add(matNode);
                 }
             }
             tvImportedMaterials.ExpandAll();
@@ -121,16 +121,16 @@ namespace TeklaApiDLL
         /// Depth-first search in tree order that stops at the first red node, checking a node
         /// before its children.
         /// </summary>
-        static bool FindNextUnsolvedNode(IEnumerable nodes, ref TreeNode Found)
+        static bool FindNextUnsolvedNode(IEnumerable nodes, ref TreeNode found)
         {
             foreach (TreeNode item in nodes)
             {
                 if (item.ForeColor == Color.Red)
                 {
-                    Found = item;
+                    found = item;
                     return true;
                 }
-                if (FindNextUnsolvedNode(item.Nodes, ref Found))
+                if (FindNextUnsolvedNode(item.Nodes, ref found))
                 {
                     return true;
                 }
@@ -142,12 +142,12 @@ namespace TeklaApiDLL
         /// A leaf counts when it already has an assigned material. A header counts when any node
         /// below it does.
         /// </summary>
-        static bool MarVannakTarsitottElemek(TreeNode node_imp)
+        static bool MarVannakTarsitottElemek(TreeNode importedMaterialNode)
         {
-            if (node_imp == null) return false;
-            MaterialImport importedMaterial = (MaterialImport)node_imp.Tag;
+            if (importedMaterialNode == null) return false;
+            MaterialImport importedMaterial = (MaterialImport)importedMaterialNode.Tag;
             if (importedMaterial != null) return importedMaterial.AssignedMaterial != null;
-            return node_imp.Nodes.Cast<TreeNode>().Any(MarVannakTarsitottElemek);
+            return importedMaterialNode.Nodes.Cast<TreeNode>().Any(MarVannakTarsitottElemek);
         }
 
         /// <summary>
@@ -231,14 +231,14 @@ namespace TeklaApiDLL
             // same name and type gets the node's values, and later nodes overwrite earlier ones.
             if (DialogResult == DialogResult.OK)
             {
-                foreach (var item in importantnodes)
+                foreach (var item in materialNodes)
                 {
                     MaterialImport currentImport = (MaterialImport)item.Tag;
                     string importName = currentImport.Name;
                     AxisMaterialType importType = currentImport.MaterialTypeImport;
 
-                    var list_of_imports_to_update = materials.Skip(1).Where(material => material.Name == importName && material.MaterialTypeImport == importType);
-                    foreach (MaterialImport import in list_of_imports_to_update)
+                    var importsToUpdate = materials.Skip(1).Where(material => material.Name == importName && material.MaterialTypeImport == importType);
+                    foreach (MaterialImport import in importsToUpdate)
                     {
                         import.AssignedMaterial = currentImport.AssignedMaterial;
                         import.CreateMaterial = currentImport.CreateMaterial;
