@@ -317,11 +317,11 @@ namespace TeklaApiDLL
             (sender as TreeView).SelectedNode = null;
         }
         static List<Identifier> CollectIds(
-            Dictionary<ChangeType, Tuple<int, List<Identifier>>> datas
+            Dictionary<ChangeType, Tuple<int, List<Identifier>>> changes
             )
         {
             List<Identifier> result = new List<Identifier>();
-            foreach (var item in datas)
+            foreach (var item in changes)
             {
                 result.AddRange(item.Value.Item2);
             }
@@ -330,11 +330,11 @@ namespace TeklaApiDLL
             return result.Distinct().ToList();
         }
         static List<Identifier> CollectIds(
-            Dictionary<Importable, Dictionary<ChangeType, Tuple<int, List<Identifier>>>> datas
+            Dictionary<Importable, Dictionary<ChangeType, Tuple<int, List<Identifier>>>> changesByType
             )
         {
             List<Identifier> result = new List<Identifier>();
-            foreach (var item in datas)
+            foreach (var item in changesByType)
             {
                 result.AddRange(CollectIds(item.Value));
             }
@@ -410,7 +410,7 @@ namespace TeklaApiDLL
                 importableNode.Text = importable.Key.ToFriendlyString() + " (" + (importableNode.Tag as TreeNodeData).RelatedElements.Count.ToString() + ")";
                 foreach (var item in importable.Value)
                 {
-                    TreeNode complexNode = new TreeNode(item.Key.ToFriendlyString() + " (" + item.Value.Item1.ToString() + ")")
+                    TreeNode changeNode = new TreeNode(item.Key.ToFriendlyString() + " (" + item.Value.Item1.ToString() + ")")
                     {
                         Tag = new TreeNodeData()
                         {
@@ -419,7 +419,7 @@ namespace TeklaApiDLL
                             RelatedElements = new List<Identifier>(item.Value.Item2),
                         }
                     };
-                    importableNode.Nodes.Add(complexNode);
+                    importableNode.Nodes.Add(changeNode);
                 }
                 allNode.Nodes.Add(importableNode);
             }
