@@ -297,9 +297,9 @@ namespace TeklaApiDLL
                 return;
             }
 
-            var data = this.recognitionData.List[index];
+            var recognition = this.recognitionData.List[index];
             // Only the recognition type changes here. Any material stored earlier is kept.
-            data.RecognitionType = MaterialRecognitionType.User;
+            recognition.RecognitionType = MaterialRecognitionType.User;
             selectedWrapper.ImageIndex = 1;
             this.gbAxisLibrary.Enabled = true;
         }
@@ -319,10 +319,10 @@ namespace TeklaApiDLL
                 return;
             }
 
-            var data = this.recognitionData.List[index];
+            var recognition = this.recognitionData.List[index];
             // The stored material is kept when switching back to automatic. It is only hidden by
             // disabling the library group.
-            data.RecognitionType = MaterialRecognitionType.Auto;
+            recognition.RecognitionType = MaterialRecognitionType.Auto;
             selectedWrapper.ImageIndex = 0;
             this.gbAxisLibrary.Enabled = false;
         }
@@ -348,7 +348,7 @@ namespace TeklaApiDLL
                 return;
             }
 
-            var data = this.recognitionData.List[index];
+            var recognition = this.recognitionData.List[index];
 
             var comboSelectedIndex = this.cbMaterials.SelectedIndex;
             // The combo index addresses filteredMats directly, because FillMaterialsOf added the
@@ -358,7 +358,7 @@ namespace TeklaApiDLL
             if (selectedMaterial == null)
                 return;
 
-            data.AxisMaterial = selectedMaterial;
+            recognition.AxisMaterial = selectedMaterial;
         }
 
         private void CbStandard_SelectedIndexChanged(object sender, EventArgs e)
