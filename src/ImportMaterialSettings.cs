@@ -38,7 +38,7 @@ namespace TeklaApiDLL
         void FillTreeView()
         {
             //Tekla anyagok lekérése
-            Dictionary<string, List<MaterialItem>> dict = new Dictionary<string, List<MaterialItem>>();
+            Dictionary<string, List<MaterialItem>> materialsByType = new Dictionary<string, List<MaterialItem>>();
             MaterialItemEnumerator items = new CatalogHandler().GetMaterialItems();
             while (items.MoveNext())
             {
@@ -46,21 +46,21 @@ namespace TeklaApiDLL
                 if (!Utils.IsMaterialEmpty(actualItem))
                 {
                     string type = actualItem.Type.ToFriendlyString();
-                    if (!dict.ContainsKey(type))
+                    if (!materialsByType.ContainsKey(type))
                     {
-                        dict.Add(type, new List<MaterialItem>());
+                        materialsByType.Add(type, new List<MaterialItem>());
                     }
-                    dict[type].Add(actualItem);
+                    materialsByType[type].Add(actualItem);
                 }
             }
             //anyagok rendezése név szerint
-            foreach (var item in dict)
+            foreach (var item in materialsByType)
             {
                 // Materials are sorted by name inside each type group. The type groups themselves
                 // stay in the order the dictionary returns them.
                 item.Value.Sort((x, y) => x.MaterialName.CompareTo(y.MaterialName));
             }
-            foreach(var item in dict)
+            foreach(var item in materialsByType)
             {
                 TreeNode teklaMatType = tvTeklaMaterials.Nodes.Add(item.Key);
                 teklaMatType.NodeFont = new Font(tvTeklaMaterials.Font, FontStyle.Bold);
