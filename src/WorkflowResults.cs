@@ -237,7 +237,7 @@ namespace TeklaApiDLL
                     // for every change type of every classified element and for
                     // SpringCharacteristics on supports. Only checked leaves switch to Accept;
                     // everything else stays Reject.
-                    HandleWorkflow.modified[nodeData.ElementType][nodeData.ChangeType] = HandleModified.Accept;
+                    HandleWorkflow.modified[nodeData.ImportableType][nodeData.ChangeType] = HandleModified.Accept;
                 }
             }
 
@@ -387,7 +387,7 @@ namespace TeklaApiDLL
 
 
             tv_modified.Nodes.Clear();
-            // The root node's tag has no ChangeType or ElementType value set, so clicking it
+            // The root node's tag has no ChangeType or ImportableType value set, so clicking it
             // selects every modified part and support identifier collected.
             TreeNode allNode = new TreeNode();
             allNode.Tag = new TreeNodeData()
@@ -401,7 +401,7 @@ namespace TeklaApiDLL
                 TreeNode importableNode = new TreeNode();
                 importableNode.Tag = new TreeNodeData()
                 {
-                    ElementType = importable.Key,
+                    ImportableType = importable.Key,
                     RelatedElements = CollectIds(importable.Value),
                 };
                 // The type node shows the number of distinct identifiers, while each change node
@@ -414,7 +414,7 @@ namespace TeklaApiDLL
                     {
                         Tag = new TreeNodeData()
                         {
-                            ElementType = importable.Key,
+                            ImportableType = importable.Key,
                             ChangeType = item.Key,
                             RelatedElements = new List<Identifier>(item.Value.Item2),
                         }
@@ -918,7 +918,7 @@ namespace TeklaApiDLL
         /// </summary>
         class TreeNodeData
         {
-            public Importable ElementType;
+            public Importable ImportableType;
             public ChangeType ChangeType;
             public List<Identifier> RelatedElements;
             public bool Checked;
