@@ -57,11 +57,11 @@ namespace TeklaApiDLL
 
         internal static Point ReadPoint(BinaryReader br)
         {
-            double m_X = br.ReadDouble();
-            double m_Y = br.ReadDouble();
-            double m_Z = br.ReadDouble();
+            double x = br.ReadDouble();
+            double y = br.ReadDouble();
+            double z = br.ReadDouble();
             // Metres on the stream are turned back into millimetres, for example 0.3 becomes 300.
-            return new Point(m_X * 1000, m_Y * 1000, m_Z * 1000);
+            return new Point(x * 1000, y * 1000, z * 1000);
         }
 
         internal static void WriteIntPoint(Point point, BinaryWriter bw)
