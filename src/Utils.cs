@@ -174,8 +174,8 @@ namespace TeklaApiDLL
 
                 for (int i = 0; i < rdpts; i++)
                 {
-                    double pointX = br.ReadDouble();
-                    polygons[j].Roundings.Add(ConvertMToMm(pointX));
+                    double radiusInM = br.ReadDouble();
+                    polygons[j].Roundings.Add(ConvertMToMm(radiusInM));
                 }
             }
             return polygons;
