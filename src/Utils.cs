@@ -612,13 +612,13 @@ namespace TeklaApiDLL
         internal static double CoordSysFromAxisToTekla(CoordinateSystem teklaCs, double[,] axisTrMatrix, ProfileItem.ProfileItemTypeEnum profileItemType, bool isIncorrectColumn, double extraRotation)
         {
             Vector axisZ = new Vector(axisTrMatrix[2, 0], axisTrMatrix[2, 1], axisTrMatrix[2, 2]);
-            Vector crossTAxis = teklaCs.AxisX.Cross(teklaCs.AxisY);
+            Vector teklaAxisZ = teklaCs.AxisX.Cross(teklaCs.AxisY);
 
-            Vector getAxisTeklaX = teklaCs.AxisX.GetNormal();
+            Vector teklaAxisX = teklaCs.AxisX.GetNormal();
 
             // Angle, in degrees, from Tekla's local Z to AxisVM's local Z, signed about the member
             // axis.
-            double angle = SignedAngleBetweenVectors(crossTAxis, axisZ, getAxisTeklaX);
+            double angle = SignedAngleBetweenVectors(teklaAxisZ, axisZ, teklaAxisX);
             // For Z, CW and L profiles, and for columns flagged incorrect, the rotation sense is
             // reversed before the offset.
             if (profileItemType is ProfileItem.ProfileItemTypeEnum.PROFILE_Z 
