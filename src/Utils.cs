@@ -476,10 +476,10 @@ namespace TeklaApiDLL
 
             // The new X axis is the reversed old X. The result is the frame turned about the old Z
             // axis, keeping the orientation right-handed.
-            Vector testAxisY = new Vector(-axisX.X, -axisX.Y, -axisX.Z);
-            Vector testAxisZ = new Vector(axisZ).Cross(testAxisY).GetNormal();
+            Vector newAxisX = new Vector(-axisX.X, -axisX.Y, -axisX.Z);
+            Vector newAxisY = new Vector(axisZ).Cross(newAxisX).GetNormal();
 
-            return new CoordinateSystem(coordSys.Origin, testAxisY, testAxisZ);
+            return new CoordinateSystem(coordSys.Origin, newAxisX, newAxisY);
         }
 
         /// <summary>
