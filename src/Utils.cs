@@ -224,7 +224,7 @@ namespace TeklaApiDLL
                 br.ReadDouble();
                 br.ReadDouble();
 
-                double b = Distance.PointToPoint(startPoint, center);
+                double radius = Distance.PointToPoint(startPoint, center);
 
                 // If -> Circle
                 Point circleCheck = startPoint - endPoint;
@@ -242,7 +242,7 @@ namespace TeklaApiDLL
                 Point rTest = startPoint - center;
                 Point nTest = endPoint - center;
 
-                double dist = (phi <= Math.PI) ? b : -b;
+                double dist = (phi <= Math.PI) ? radius : -radius;
 
                 // Aims the third point at the arc's midpoint: the chord bisector scaled by the
                 // radius, flipped to the opposite side when the sweep angle phi exceeds pi. The
@@ -252,7 +252,7 @@ namespace TeklaApiDLL
                 if (bisector.GetLength() < 0.01)
                 {
                     bisector = normal.Cross(new Vector(rTest));
-                    dist = b;
+                    dist = radius;
                 }
                 Point testPoint = (Point)(bisector.GetNormal() * dist) + center;
 
@@ -309,7 +309,7 @@ namespace TeklaApiDLL
 
                 double phi = br.ReadDouble();
 
-                double b = Distance.PointToPoint(startPoint, center);
+                double radius = Distance.PointToPoint(startPoint, center);
 
                 Point circleCheck = startPoint - endPoint;
                 if (Math.Abs(circleCheck.X) < 0.01 && Math.Abs(circleCheck.Y) < 0.01 && Math.Abs(circleCheck.Z) < 0.01)
@@ -324,7 +324,7 @@ namespace TeklaApiDLL
 
                 // Same midpoint construction as in ReadCurve: a sweep above pi puts the test point
                 // on the far side of the center.
-                double dist = (phi <= Math.PI) ? b : -b;
+                double dist = (phi <= Math.PI) ? radius : -radius;
 
                 Point testPoint
                     = (Point)(new Vector(rTest + nTest).GetNormal()
