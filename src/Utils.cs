@@ -872,8 +872,7 @@ namespace TeklaApiDLL
                 {
                     // Result component i sums a_j * M[j,i], that is the transpose applied to the
                     // local point. The rows of M are the local axes in global coordinates.
-                    double num = vb.GetItem(i) + va.GetItem(j) * trMatrix[j, i];
-                    vb.SetItem(i, num);
+                    vb.SetItem(i, vb.GetItem(i) + va.GetItem(j) * trMatrix[j, i]);
                 }
             }
 
@@ -891,8 +890,7 @@ namespace TeklaApiDLL
                 {
                     // Result component i sums M[i,j] * a_j, so each component is the projection
                     // onto local axis i.
-                    double num = vb.GetItem(i) + va.GetItem(j) * trMatrix[i, j];
-                    vb.SetItem(i, num);
+                    vb.SetItem(i, vb.GetItem(i) + va.GetItem(j) * trMatrix[i, j]);
                 }
             }
 
