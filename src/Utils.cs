@@ -785,9 +785,9 @@ namespace TeklaApiDLL
             LibraryProfileItem libraryProfileItem = new();
             if (!libraryProfileItem.Select(profileString))
             {
-                var pri = new ParametricProfileItem();
-                pri.Select(profileString);
-                return pri;
+                var parametricProfileItem = new ParametricProfileItem();
+                parametricProfileItem.Select(profileString);
+                return parametricProfileItem;
                 
             }
             else
