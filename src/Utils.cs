@@ -989,9 +989,9 @@ namespace TeklaApiDLL
             return ProfileType.NemDefinialt;
         }
 
-        internal static int ProfileTypeToAxisMainType(ProfileType MainType)
+        internal static int ProfileTypeToAxisMainType(ProfileType mainType)
         {
-            switch (MainType)
+            switch (mainType)
             {
                 case ProfileType.Egyedi:
                 {
