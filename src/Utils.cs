@@ -85,7 +85,7 @@ namespace TeklaApiDLL
 
         private static void WriteCurve(ICurve curve, BinaryWriter bw)
         {
-            if (curve is LineSegment lineSegment)
+            if (curve is LineSegment)
             {
                 bw.Write((byte)LineTypeImport.Line);
                 // The curve's hash code serves as its identifier in the stream. It is not stable
