@@ -256,19 +256,19 @@ namespace TeklaApiDLL
                 }
                 Point testPoint = (Point)(bisector.GetNormal() * dist) + center;
 
-                ICurve arc;
+                ICurve curve;
                 try
                 {
-                    arc = new Arc(startPoint, endPoint, testPoint);
+                    curve = new Arc(startPoint, endPoint, testPoint);
                 }
                 catch (Exception)
                 {
                     // Points that give no arc are joined by a straight segment between the real
                     // ends, so the reader keeps its stream position and the caller gets a curve.
-                    arc = new LineSegment(startPoint, endPoint);
+                    curve = new LineSegment(startPoint, endPoint);
                 }
 
-                return arc;
+                return curve;
             }
             else if (type == LineTypeImport.Bezier)
             {
