@@ -71,16 +71,16 @@ namespace TeklaApiDLL
             // points and values are paired by index.
             for (int i = 0; i < countChamfers; i++)
             {
-                double angle = Utils.ConvertMToMm(br.ReadDouble());
+                double radius = Utils.ConvertMToMm(br.ReadDouble());
 
                 // Non-zero radii are reduced by 0.1 after the metre to millimetre conversion. Zero
                 // stays zero so that it still maps to a plain chamfer below.
-                if (!Utils.CloseEnough(angle, 0, editingTolerance))
+                if (!Utils.CloseEnough(radius, 0, editingTolerance))
                 {
-                    angle -= 0.1;
+                    radius -= 0.1;
                 }
 
-                chamferValues.Add(angle);
+                chamferValues.Add(radius);
             }
 
             for (int i = 0; i < countChamfers; i++)
