@@ -352,9 +352,9 @@ namespace TeklaApiDLL
             }
             else
             {
-                bool neg = IsColumn && Curve.StartPoint.Z > Curve.EndPoint.Z;
+                bool runsDownwards = IsColumn && Curve.StartPoint.Z > Curve.EndPoint.Z;
 
-                if (neg && !needFix)
+                if (runsDownwards && !needFix)
                 {
                     ChangeStartAndEnd();
                     
