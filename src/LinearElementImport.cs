@@ -416,9 +416,7 @@ namespace TeklaApiDLL
         internal double CalculateColumnRotationAngle(Beam myBeam, List<ProfileImport> profiles, Part oldBeam)
         {
             CoordinateSystem currentCS = myBeam.GetCoordinateSystem();
-            Vector CSX = currentCS.AxisX.GetNormal();
             Vector CSY = currentCS.AxisY.GetNormal();
-            Vector CSZ = currentCS.AxisX.Cross(currentCS.AxisY).GetNormal();
 
             Vector ColumnGlobX = new Vector(TrMatrix[0, 0], TrMatrix[0, 1], TrMatrix[0, 2]);
             double rotationCol = 0;
