@@ -552,19 +552,19 @@ namespace TeklaApiDLL
 
         private PolyBeam InsertCurvedBeam(List<MaterialImport> materials, List<ProfileImport> profiles, Part oldBeam)
         {
-            Point CurveSP = Curve.StartPoint;
-            Point CurveEP = Curve.EndPoint;
+            Point startPoint = Curve.StartPoint;
+            Point endPoint = Curve.EndPoint;
 
             // For a closed arc, the end point would match the start. The second-to-last contour
             // point is used instead, so the temporary beam has a direction.
-            if (Utils.CloseEnough(CurveSP, CurveEP, editingTolerance))
+            if (Utils.CloseEnough(startPoint, endPoint, editingTolerance))
             {
-                CurveEP = contourPoints[contourPoints.Count - 2];
+                endPoint = contourPoints[contourPoints.Count - 2];
             }
 
             // This temporary straight beam exists only to get a coordinate system for the
             // rotation. It is deleted before the PolyBeam is built.
-            Beam myBeam = new Beam(CurveSP, CurveEP);
+            Beam myBeam = new Beam(startPoint, endPoint);
 
             if (MaterialIndex != -1)
             {
