@@ -80,11 +80,11 @@ namespace TeklaApiDLL
 			}
 
 			//Boundaries
-			bool isBoderThick = br.ReadBoolean();
-			bool isBoderSag = br.ReadBoolean();
-			bool isBoderEdge = br.ReadBoolean();
-			bool isBoderCornerThick = br.ReadBoolean();
-			bool isBoderCompEdge = br.ReadBoolean();
+			bool hasEccentricity = br.ReadBoolean();
+			bool hasThicknessVariation = br.ReadBoolean();
+			bool hasRibs = br.ReadBoolean();
+			bool hasVoids = br.ReadBoolean();
+			bool hasCompositeRibs = br.ReadBoolean();
 
 			// Wall sections are flattened after the boundary flags are read, so slab and wall
 			// polygons share one list and one index order.
@@ -117,7 +117,7 @@ namespace TeklaApiDLL
 
 			// The region offset is moved to global coordinates with the same matrix as the
 			// contours and then added to every contour point in place.
-			if (isBoderThick)
+			if (hasEccentricity)
 			{
 				excData = new TartomanyExcRec();
 				excData.LoadFromStream(br);
@@ -137,25 +137,25 @@ namespace TeklaApiDLL
 
 			// The following records are loaded only to advance the stream; their contents are not
 			// used.
-			if (isBoderSag)
+			if (hasThicknessVariation)
 			{
 				TartomanyVastagsagRec read = new TartomanyVastagsagRec();
 				read.LoadFromStream(br);
 			}
 
-			if (isBoderEdge)
+			if (hasRibs)
 			{
 				BordasRegioRec structread = new BordasRegioRec();
 				structread.LoadFromStream(br);
 			}
 
-			if (isBoderCornerThick)
+			if (hasVoids)
 			{
 				UregesRegioRec read = new UregesRegioRec();
 				read.LoadFromStream(br);
 			}
 
-			if (isBoderCompEdge)
+			if (hasCompositeRibs)
 			{
 				KompozitBordasRegioRec structread = new KompozitBordasRegioRec();
 				structread.LoadFromStream(br);
