@@ -194,7 +194,7 @@ namespace TeklaApiDLL
 		/// </summary>
 		internal static List<List<ICurve>> CalculateRealContours(CustomPolygon[] polygons, double[,] trMatrix, double ZCoord, bool OnlyFirst = false, double mult = 1)
 		{
-			bool IsZero = trMatrix == null;
+			bool isLocal = trMatrix == null;
 			List<List<ICurve>> result = new List<List<ICurve>>();
 			foreach (var poly in polygons)
 			{
@@ -222,7 +222,7 @@ namespace TeklaApiDLL
 									line2 = new Vector(edge.X2, edge.Y2, ZCoord) * mult;
 								}
 
-								if (!IsZero)
+								if (!isLocal)
 								{
 									line1 = Utils.LocToGlob(line1, trMatrix);
 									line2 = Utils.LocToGlob(line2, trMatrix);
@@ -259,7 +259,7 @@ namespace TeklaApiDLL
 									arcC = new Vector(new Point(edge.Info.CPX, edge.Info.CPY, ZCoord)) * mult;
 								}
 
-								if (!IsZero)
+								if (!isLocal)
 								{
 									arc1 = Utils.LocToGlob(arc1, trMatrix);
 									arc2 = Utils.LocToGlob(arc2, trMatrix);
@@ -281,7 +281,7 @@ namespace TeklaApiDLL
 								if (bisector.GetLength() < 1e-5)
 								{
 									Point normal = new Point(0, 0, edge.Info.NormalZ);
-									if (!IsZero)
+									if (!isLocal)
 										normal = Utils.LocToGlob(normal, trMatrix);
 									bisector = new Vector(normal).Cross(new Vector(arcV1));
 								}
