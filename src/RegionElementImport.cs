@@ -202,9 +202,9 @@ namespace TeklaApiDLL
 
 				foreach (var edge in poly.Edges)
 				{
-					EdgeType elemType = edge.Info.EdgeType;
+					EdgeType edgeType = edge.Info.EdgeType;
 
-					switch (elemType)
+					switch (edgeType)
 					{
 						case EdgeType.etLine:
 							{
@@ -270,10 +270,10 @@ namespace TeklaApiDLL
 								// The radius is the distance from start to centre. The third point
 								// sits on the bisector of both radii at that distance, so the arc
 								// is fixed by start, end and a point on the curve.
-								double R = Distance.PointToPoint(arc1, arcC);
+								double radius = Distance.PointToPoint(arc1, arcC);
 								Point arcV1 = arc1 - arcC;
 								Point arcV2 = arc2 - arcC;
-								// For start (1,0), end (0,1), centre (0,0) and R 1, the bisector
+								// For start (1,0), end (0,1), centre (0,0) and radius 1, the bisector
 								// (1,1) normalised gives the mid-point (0.707,0.707). A half circle
 								// has no bisector; its mid-point is a quarter turn from the start
 								// about the edge's normal.
@@ -285,10 +285,10 @@ namespace TeklaApiDLL
 										normal = Utils.LocToGlob(normal, trMatrix);
 									bisector = new Vector(normal).Cross(new Vector(arcV1));
 								}
-								Point arcV = (Point)(bisector.GetNormal() * R) + arcC;
+								Point midPoint = (Point)(bisector.GetNormal() * radius) + arcC;
 
-								Arc mArc = new Arc(Utils.ConvertMPointToMmPoint(arc1), Utils.ConvertMPointToMmPoint(arc2), Utils.ConvertMPointToMmPoint(arcV));
-								curves.Add(mArc);
+								Arc arc = new Arc(Utils.ConvertMPointToMmPoint(arc1), Utils.ConvertMPointToMmPoint(arc2), Utils.ConvertMPointToMmPoint(midPoint));
+								curves.Add(arc);
 
 								break;
 							}
