@@ -312,23 +312,23 @@ namespace TeklaApiDLL
 		/// </summary>
 		private void CalculateWallBeamPoints()
 		{
-			List<Point> leftPoints = new List<Point>();
+			List<Point> lowestPoints = new List<Point>();
 			double minZ = double.PositiveInfinity;
 
 			foreach (var item in Contours[0].ContourPoints)
 			{
 				if (((Point)item).Z < minZ - 0.01)
 				{
-					leftPoints = new List<Point>() { (Point)item };
+					lowestPoints = new List<Point>() { (Point)item };
 					minZ = ((Point)item).Z;
 				}
 				else if (Utils.CloseEnough(((Point)item).Z, minZ))
 				{
-					leftPoints.Add((Point)item);
+					lowestPoints.Add((Point)item);
 				}
 			}
 
-			WallAxis = new LineSegment(leftPoints[0], leftPoints[1]);
+			WallAxis = new LineSegment(lowestPoints[0], lowestPoints[1]);
 		}
 
 		/// <summary>
