@@ -337,18 +337,18 @@ namespace TeklaApiDLL
 		/// </summary>
 		private void CalculateWallHeight()
 		{
-			double val1 = double.NegativeInfinity;
-			double val2 = double.PositiveInfinity;
+			double top = double.NegativeInfinity;
+			double bottom = double.PositiveInfinity;
 
 			double min = Contours[0].ContourPoints.Min(x => ((Point)x).Z);
 			double max = Contours[0].ContourPoints.Max(x => ((Point)x).Z);
 
-			if (min < val2)
-				val2 = min;
-			if (max > val1)
-				val1 = max;
+			if (min < bottom)
+				bottom = min;
+			if (max > top)
+				top = max;
 
-			Height = val1 - val2;
+			Height = top - bottom;
 		}
 
 		/// <summary>
