@@ -121,15 +121,15 @@ namespace TeklaApiDLL
 			{
 				excData = new TartomanyExcRec();
 				excData.LoadFromStream(br);
-				Point polySurfacePoint = Utils.LocToGlob(excData.V, matrix);
+				Point globalOffset = Utils.LocToGlob(excData.V, matrix);
 				foreach (Contour contour in Contours)
 				{
 					foreach (Tekla.Structures.Model.ContourPoint point in contour.ContourPoints)
 					{
 						Point tmpPoint = (Tekla.Structures.Geometry3d.Point)point;
-						tmpPoint.X += polySurfacePoint.X;
-						tmpPoint.Y += polySurfacePoint.Y;
-						tmpPoint.Z += polySurfacePoint.Z;
+						tmpPoint.X += globalOffset.X;
+						tmpPoint.Y += globalOffset.Y;
+						tmpPoint.Z += globalOffset.Z;
 					}
 				}
 
