@@ -256,9 +256,9 @@ namespace TeklaApiDLL
                             TamaszMerevsegek[i] = br.ReadDouble();
                         }
                         
-                        int racsTipusOk = br.ReadInt32();
-                        RacsTipusok = new double[racsTipusOk];
-                        for (int i = 0; i < racsTipusOk; i++)
+                        int racsTipusokMerete = br.ReadInt32();
+                        RacsTipusok = new double[racsTipusokMerete];
+                        for (int i = 0; i < racsTipusokMerete; i++)
                         {
                             RacsTipusok[i] = br.ReadByte();
                         }
