@@ -330,11 +330,11 @@ namespace TeklaApiDLL
                 {
                     Beam beam = new Beam(Beam.BeamTypeEnum.PAD_FOOTING);
                     beam.EndPoint = vertices[VertexIndex];
-                    Point p2 = new Point(vertices[VertexIndex]);
+                    Point startPoint = new Point(vertices[VertexIndex]);
                     // The pad hangs below the vertex: it starts NodalSupportHeight lower and ends
                     // at the vertex.
-                    p2.Z -= supportParams.NodalSupportHeight;
-                    beam.StartPoint = p2;
+                    startPoint.Z -= supportParams.NodalSupportHeight;
+                    beam.StartPoint = startPoint;
                     beam.Material.MaterialString = "Concrete_Undefined";
                     beam.Profile.ProfileString = Utils.FormatRegionProfileString(supportParams.NodalSupportWidth.ToString() + "*" + supportParams.NodalSupportWidth.ToString());
                     beam.Position.Depth = Position.DepthEnum.MIDDLE;
