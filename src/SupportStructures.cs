@@ -159,7 +159,7 @@ namespace TeklaApiDLL
         {
             VertexIndex = br.ReadInt32();
             SupportType = (SupportTypeImport)br.ReadByte();
-            List<SupportTypeImport> origoCentricSupportTypes = new List<SupportTypeImport>
+            List<SupportTypeImport> lineIndexSupportTypes = new List<SupportTypeImport>
             {
                 SupportTypeImport.Cspt_Rudlok,
                 SupportTypeImport.Cspt_Elrelativ,
@@ -168,7 +168,7 @@ namespace TeklaApiDLL
             };
             // Edge and line-relative types carry a line index and four more ints, plus a fifth
             // from version 6; only the line index is used.
-            if (origoCentricSupportTypes.Contains(SupportType))
+            if (lineIndexSupportTypes.Contains(SupportType))
             {
                 lineIndex = br.ReadInt32();
                 br.ReadInt32();
