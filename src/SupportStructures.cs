@@ -230,9 +230,9 @@ namespace TeklaApiDLL
                 };
                 if (origoCentricWithStiffness.Contains(SupportType))
                 {
-                    int stiffnessCount1 = br.ReadInt32();
-                    TamaszMerevsegek = new double[stiffnessCount1];
-                    for (int i = 0; i < stiffnessCount1; i++)
+                    int stiffnessCount = br.ReadInt32();
+                    TamaszMerevsegek = new double[stiffnessCount];
+                    for (int i = 0; i < stiffnessCount; i++)
                     {
                         TamaszMerevsegek[i] = br.ReadDouble();
                     }
@@ -249,9 +249,9 @@ namespace TeklaApiDLL
                     // seven trailing doubles, all read to advance the stream.
                     if (type3Types.Contains(SupportType))
                     {
-                        int stiffnessCount2 = br.ReadInt32();
-                        TamaszMerevsegek = new double[stiffnessCount2];
-                        for (int i = 0; i < stiffnessCount2; i++)
+                        int stiffnessCount = br.ReadInt32();
+                        TamaszMerevsegek = new double[stiffnessCount];
+                        for (int i = 0; i < stiffnessCount; i++)
                         {
                             TamaszMerevsegek[i] = br.ReadDouble();
                         }
