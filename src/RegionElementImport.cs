@@ -139,26 +139,26 @@ namespace TeklaApiDLL
 			// used.
 			if (hasThicknessVariation)
 			{
-				TartomanyVastagsagRec read = new TartomanyVastagsagRec();
-				read.LoadFromStream(br);
+				TartomanyVastagsagRec thicknessVariation = new TartomanyVastagsagRec();
+				thicknessVariation.LoadFromStream(br);
 			}
 
 			if (hasRibs)
 			{
-				BordasRegioRec structread = new BordasRegioRec();
-				structread.LoadFromStream(br);
+				BordasRegioRec ribs = new BordasRegioRec();
+				ribs.LoadFromStream(br);
 			}
 
 			if (hasVoids)
 			{
-				UregesRegioRec read = new UregesRegioRec();
-				read.LoadFromStream(br);
+				UregesRegioRec voids = new UregesRegioRec();
+				voids.LoadFromStream(br);
 			}
 
 			if (hasCompositeRibs)
 			{
-				KompozitBordasRegioRec structread = new KompozitBordasRegioRec();
-				structread.LoadFromStream(br);
+				KompozitBordasRegioRec compositeRibs = new KompozitBordasRegioRec();
+				compositeRibs.LoadFromStream(br);
 			}
 
 			bool isEmbedded = br.ReadBoolean();
