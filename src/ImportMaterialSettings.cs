@@ -225,7 +225,7 @@ namespace TeklaApiDLL
             btnApply.Enabled = isValid;
         }
 
-        private void ImportMaterialSetting_FormClosing(object sender, FormClosingEventArgs e)
+        private void ImportMaterialSettings_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Changes are written back only when the dialog closes with OK. Every entry with the
             // same name and type gets the node's values, and later nodes overwrite earlier ones.
@@ -488,7 +488,7 @@ namespace TeklaApiDLL
             this.Name = "ImportMaterialSettings";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Mapping imported materials to Tekla materials";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ImportMaterialSetting_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ImportMaterialSettings_FormClosing);
             this.panel1.ResumeLayout(false);
             this.panel4.ResumeLayout(false);
             this.panel6.ResumeLayout(false);

@@ -7,7 +7,7 @@ namespace TeklaApiDLL
 	/// <summary>
 	/// Converts an Importable enum value to a human readable string
 	/// </summary>
-	static class ImportableExensions
+	static class ImportableExtensions
 	{
 		/// <summary>
 		/// Returns an empty string for a value outside the declared members, so a cast integer

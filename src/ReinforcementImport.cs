@@ -127,7 +127,7 @@ namespace TeklaApiDLL
 			Representations.Add(representation);
 		}
 
-		internal int GetRepresentationsCout()
+		internal int GetRepresentationsCount()
 		{
 			return Representations.Count;
 		}
