@@ -600,7 +600,7 @@ namespace TeklaApiDLL
                 e.Cancel = true;
             }
         }
-        void MouseDown(object sender, MouseEventArgs e)
+        void ModifiedMouseDown(object sender, MouseEventArgs e)
         {
             // Clicks is greater than 1 for the second press of a double click. The flag stays set
             // until the next mouse press.
@@ -688,7 +688,7 @@ namespace TeklaApiDLL
             this.tv_modified.BeforeCollapse += new System.Windows.Forms.TreeViewCancelEventHandler(this.BeforeCollapse);
             this.tv_modified.BeforeExpand += new System.Windows.Forms.TreeViewCancelEventHandler(this.BeforeExpand);
             this.tv_modified.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.SelectRelatedElementsAfterSelect);
-            this.tv_modified.MouseDown += new System.Windows.Forms.MouseEventHandler(this.MouseDown);
+            this.tv_modified.MouseDown += new System.Windows.Forms.MouseEventHandler(this.ModifiedMouseDown);
             // 
             // gb_modified
             // 
