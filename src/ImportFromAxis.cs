@@ -964,7 +964,7 @@ namespace TeklaApiDLL
             beam.Position.Rotation = TSM.Position.RotationEnum.TOP;
             beam.Position.RotationOffset = 0;
             beam.Modify();
-            beam.Position.RotationOffset = Utils.CoordSysFromAxisToTekla(beam.GetCoordinateSystem(), newElement.TrMatrix, profiles[newElement.ProfileIndex].ProfileItemType, newElement.IsIncorrectColumn, profiles[newElement.ProfileIndex].extraRotation);
+            beam.Position.RotationOffset = Utils.RotationFromAxisToTekla(beam.GetCoordinateSystem(), newElement.TrMatrix, profiles[newElement.ProfileIndex].ProfileItemType, newElement.IsIncorrectColumn, profiles[newElement.ProfileIndex].extraRotation);
 
             beam.Modify();
 

@@ -536,7 +536,7 @@ namespace TeklaApiDLL
 
                 // The profile type is read back from the final profile string, which may be a
                 // tapered or parametric string.
-                rotationAngleDeg = Utils.CoordSysFromAxisToTekla(myBeam.GetCoordinateSystem(), TrMatrix,
+                rotationAngleDeg = Utils.RotationFromAxisToTekla(myBeam.GetCoordinateSystem(), TrMatrix,
                     profileItemType, IsIncorrectColumn, ProfileIndex != -1 ? profiles[ProfileIndex].extraRotation : 0);
 
                 myBeam.Position.RotationOffset = rotationAngleDeg;
@@ -604,7 +604,7 @@ namespace TeklaApiDLL
                 profileItemType = Utils.GetProfile(oldBeam.Profile.ProfileString).ProfileItemType;
             }
             
-            rotationAngleDeg = Utils.CoordSysFromAxisToTekla(myBeam.GetCoordinateSystem(), TrMatrix,
+            rotationAngleDeg = Utils.RotationFromAxisToTekla(myBeam.GetCoordinateSystem(), TrMatrix,
                 profileItemType, IsIncorrectColumn, ProfileIndex != -1 ? profiles[ProfileIndex].extraRotation : 0);
 
             myBeam.Delete();

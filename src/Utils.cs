@@ -608,8 +608,8 @@ namespace TeklaApiDLL
             return tempTrMatrix;
         }
 
-        //Transforms a transformation matrix that represents a coordinate system inside AxisVM, into a TeklaStructures coordinate system.
-        internal static double CoordSysFromAxisToTekla(CoordinateSystem teklaCs, double[,] axisTrMatrix, ProfileItem.ProfileItemTypeEnum profileItemType, bool isIncorrectColumn, double extraRotation)
+        //Turns a transformation matrix that represents a coordinate system inside AxisVM into the rotation offset, in degrees, of the TeklaStructures member.
+        internal static double RotationFromAxisToTekla(CoordinateSystem teklaCs, double[,] axisTrMatrix, ProfileItem.ProfileItemTypeEnum profileItemType, bool isIncorrectColumn, double extraRotation)
         {
             Vector axisZ = new Vector(axisTrMatrix[2, 0], axisTrMatrix[2, 1], axisTrMatrix[2, 2]);
             Vector teklaAxisZ = teklaCs.AxisX.Cross(teklaCs.AxisY);
