@@ -126,7 +126,7 @@ namespace TeklaApiDLL
 				{
 					foreach (Tekla.Structures.Model.ContourPoint point in contour.ContourPoints)
 					{
-						Point tmpPoint = (Tekla.Structures.Geometry3d.Point)point;
+						Point tmpPoint = point;
 						tmpPoint.X += globalOffset.X;
 						tmpPoint.Y += globalOffset.Y;
 						tmpPoint.Z += globalOffset.Z;
@@ -317,14 +317,14 @@ namespace TeklaApiDLL
 
 			foreach (var item in Contours[0].ContourPoints)
 			{
-				if (((Point)item).Z < minZ - 0.01)
+				if (item.Z < minZ - 0.01)
 				{
-					lowestPoints = new List<Point>() { (Point)item };
-					minZ = ((Point)item).Z;
+					lowestPoints = new List<Point>() { item };
+					minZ = item.Z;
 				}
-				else if (Utils.CloseEnough(((Point)item).Z, minZ))
+				else if (Utils.CloseEnough(item.Z, minZ))
 				{
-					lowestPoints.Add((Point)item);
+					lowestPoints.Add(item);
 				}
 			}
 
@@ -340,8 +340,8 @@ namespace TeklaApiDLL
 			double top = double.NegativeInfinity;
 			double bottom = double.PositiveInfinity;
 
-			double min = Contours[0].ContourPoints.Min(x => ((Point)x).Z);
-			double max = Contours[0].ContourPoints.Max(x => ((Point)x).Z);
+			double min = Contours[0].ContourPoints.Min(x => x.Z);
+			double max = Contours[0].ContourPoints.Max(x => x.Z);
 
 			if (min < bottom)
 				bottom = min;

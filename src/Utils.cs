@@ -809,7 +809,7 @@ namespace TeklaApiDLL
 
             internal IndexedVector(Point v)
             {
-                Vector = new Vector((v).X, (v).Y, (v).Z);
+                Vector = new Vector(v.X, v.Y, v.Z);
             }
 
             internal double GetItem(int index)
@@ -818,15 +818,15 @@ namespace TeklaApiDLL
                 {
                     case 0:
                     {
-                        return ((Point)Vector).X;
+                        return Vector.X;
                     }
                     case 1:
                     {
-                        return ((Point)Vector).Y;
+                        return Vector.Y;
                     }
                     case 2:
                     {
-                        return ((Point)Vector).Z;
+                        return Vector.Z;
                     }
                     default:
                     {
@@ -841,17 +841,17 @@ namespace TeklaApiDLL
                 {
                     case 0:
                     {
-                        ((Point)Vector).X = value;
+                        Vector.X = value;
                         break;
                     }
                     case 1:
                     {
-                        ((Point)Vector).Y = value;
+                        Vector.Y = value;
                         break;
                     }
                     case 2:
                     {
-                        ((Point)Vector).Z = value;
+                        Vector.Z = value;
                         break;
                     }
                 }

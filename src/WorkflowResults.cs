@@ -355,7 +355,7 @@ namespace TeklaApiDLL
                     elementComplexCount.Add(item.Item2, new Dictionary<ChangeType, Tuple<int, List<Identifier>>>());
                 }
                 List<ChangeType> modifiedTypes = GetChangeTypesOfElementImport(item, modelParts);
-                Identifier identifier = ((Tekla.Structures.Model.Object)modelParts[item.Item1].Part).Identifier;
+                Identifier identifier = modelParts[item.Item1].Part.Identifier;
                 foreach (ChangeType changeType in modifiedTypes)
                 {
                     if (!elementComplexCount[item.Item2].ContainsKey(changeType))
